@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so adding it does nothing.
+/// </summary>
+public class HudTestDriver : MonoBehaviour
+{
+}
