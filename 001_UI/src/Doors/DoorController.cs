@@ -60,6 +60,25 @@ namespace Doors
             RefreshLockIndicator();
         }
 
+        /// <summary>
+        /// Takes one copy of each listed key off the lock; the door stays key-locked while any key
+        /// remains.
+        /// </summary>
+        public void UnlockDoorWithKeys(List<string> keys)
+        {
+            if (isCombatLocked) return;
+            // Iterates a copy, since the caller may pass doorKeys itself.
+            foreach (var key in new List<string>(keys))
+                doorKeys.Remove(key);
+            isKeyLocked = doorKeys.Count > 0;
+            // As in UnlockDoor, a collider already inside opens the door once no key holds it.
+            if (!isKeyLocked && _insideColliders.Count > 0)
+            {
+                OpenDoor();
+            }
+            RefreshLockIndicator();
+        }
+
         public void CombatLockDoor()
         {
             isCombatLocked = true;

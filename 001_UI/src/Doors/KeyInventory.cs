@@ -22,6 +22,12 @@ namespace Doors
         public int CountOf(string key) =>
             keys.TryGetValue(key, out var count) ? count : 0;
 
+        /// <summary>
+        /// True only if every listed key is held; a key listed twice needs two copies.
+        /// </summary>
+        public bool ContainsKeys(List<string> requiredKeys) =>
+            requiredKeys.TrueForAll(key => CountOf(key) >= requiredKeys.FindAll(k => k == key).Count);
+
         public void AddKey(string key)
         {
             // A missing key leaves count at 0, so the first add stores 1.

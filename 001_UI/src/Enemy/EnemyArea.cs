@@ -13,7 +13,7 @@ namespace Enemy
     public abstract class EnemyArea : MonoBehaviour
     {
         [SerializeField] private List<DoorController> affectedDoors = new();
-        [SerializeField] private List<ProtocolX14.Combat.Enemy> initialEnemies = new();
+        [SerializeField] private List<Enemy> initialEnemies = new();
         /// <summary>
         /// Tries per spawn point before falling back to the chosen area's bounds center.
         /// </summary>
@@ -24,8 +24,8 @@ namespace Enemy
         [SerializeField] ParticleSystem enemySpawnParticleSystem;
         [SerializeField] private float spawningSeconds;
 
-        protected readonly List<ProtocolX14.Combat.Enemy> activeEnemies = new();
-        protected readonly Dictionary<ProtocolX14.Combat.Enemy, Vector3> activeSpawnPositions = new();
+        protected readonly List<Enemy> activeEnemies = new();
+        protected readonly Dictionary<Enemy, Vector3> activeSpawnPositions = new();
         /// <summary>
         /// Counts spawn coroutines still playing their effect; an area is only clear when this and
         /// the active list are both zero.
@@ -39,7 +39,7 @@ namespace Enemy
 
         protected abstract void OnCombatTriggered();
 
-        protected abstract void OnEnemyKilled(ProtocolX14.Combat.Enemy enemy);
+        protected abstract void OnEnemyKilled(Enemy enemy);
 
         protected virtual void OnDestroy()
         {
@@ -93,7 +93,7 @@ namespace Enemy
             // nothing usable.
             if (!go) { OnEnemyKilled(null); yield break; }
 
-            var enemy = go.GetComponent<ProtocolX14.Combat.Enemy>();
+            var enemy = go.GetComponent<Enemy>();
             if (!enemy) { OnEnemyKilled(null); yield break; }
 
             // Recorded so later spawns keep their distance and avoid crowded areas until this

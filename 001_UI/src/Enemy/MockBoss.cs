@@ -7,7 +7,7 @@ namespace Enemy
     /// Enemy that, with the flag set, refills its health instead of dying, so it never raises its
     /// death.
     /// </summary>
-    public class MockBoss : ProtocolX14.Combat.Enemy
+    public class MockBoss : Enemy
     {
         [SerializeField] private bool ResetHealthOnDeath = true;
 

@@ -79,7 +79,7 @@ namespace Enemy
                 enemy.EnterCombat();
         }
             
-        protected override void OnEnemyKilled(ProtocolX14.Combat.Enemy enemy)
+        protected override void OnEnemyKilled(Enemy enemy)
         {
             // Also runs for null from failed spawns, where Remove finds nothing.
             activeEnemies.Remove(enemy);

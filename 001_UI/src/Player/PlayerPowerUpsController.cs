@@ -26,7 +26,7 @@ namespace Player
         PowerUp _activePowerUp;
 
         /// <summary>
-        /// Every assignment raises OnPowerUpChanged, Get for a non-null value and Lost for null.
+        /// Every assignment raises OnPowerUpChanged, Activated for a non-null value and Deactivated for null.
         /// </summary>
         PowerUp ActivePowerUp
         {
@@ -34,7 +34,7 @@ namespace Player
             set
             {
                 _activePowerUp = value;
-                OnPowerUpChanged?.Invoke(value != null ? PowerUpChangeType.Get : PowerUpChangeType.Lost, value);
+                OnPowerUpChanged?.Invoke(value != null ? PowerUpChangeType.Activated : PowerUpChangeType.Deactivated, value);
             }
         }
 

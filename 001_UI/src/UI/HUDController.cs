@@ -724,7 +724,7 @@ namespace UI
 
     private void UpdatePowerUp(Player.PowerUpChangeType type, Player.PowerUps.PowerUp powerUp)
     {
-      if (type == Player.PowerUpChangeType.Added && powerUp != null)
+      if (type == Player.PowerUpChangeType.Activated && powerUp != null)
       {
         string abilityName = powerUp.DisplayName.ToUpper();
         _hud.PowerupContainer.RemoveFromClassList("hidden");

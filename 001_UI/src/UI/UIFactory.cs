@@ -7,13 +7,14 @@ namespace UI
   {
     /// <summary>
     /// The click handler is a wrapper, so a null onClick yields a button that does nothing when
-    /// clicked.
+    /// clicked. A focused button takes keyboard focus each time its screen is shown.
     /// </summary>
-    public static Button MenuButton(string text, bool primary = false, Action onClick = null)
+    public static Button MenuButton(string text, bool isPrimary = false, Action onClick = null, bool focused = false)
     {
       var b = new Button(() => onClick?.Invoke()) { text = text };
       b.AddToClassList("menu-button");
-      if (primary) b.AddToClassList("menu-button--primary");
+      if (isPrimary) b.AddToClassList("menu-button--primary");
+      if (focused) b.AddToClassList("menu-button--focused");
       return b;
     }
   }

@@ -34,9 +34,8 @@ namespace UI.Screens
             var buttons = new VisualElement();
             buttons.AddToClassList("main-menu__buttons");
 
-            // PLAY receives initial focus so keyboard or gamepad navigation starts here. Its click
-            // handler is passed by position after the named focused argument.
-            var playButton = UIFactory.MenuButton("PLAY", focused: true, () => OnPlay?.Invoke());
+            // PLAY receives initial focus so keyboard or gamepad navigation starts here.
+            var playButton = UIFactory.MenuButton("PLAY", focused: true, onClick: () => OnPlay?.Invoke());
             buttons.Add(playButton);
 
             var settingsButton = UIFactory.MenuButton("SETTINGS", onClick: () => OnSettings?.Invoke());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UIElements;
 
@@ -59,6 +60,47 @@ namespace UI.Screens
             panel.Add(closeButton);
 
             Add(panel);
+        }
+
+        /// <summary>
+        /// Redraws the canvas: all rooms scaled together to fit inside the padding, world X to the
+        /// right and world Z up, each room labelled with its name, and a marker at the player.
+        /// </summary>
+        public void Rebuild(List<RoomInfo> rooms, Vector3 playerPosition)
+        {
+            _canvas.Clear();
+            // Without rooms there is nothing to scale against, so the map stays empty.
+            if (rooms.Count == 0) return;
+
+            var world = rooms[0].WorldRect;
+            foreach (var room in rooms)
+                world = Rect.MinMaxRect(Mathf.Min(world.xMin, room.WorldRect.xMin), Mathf.Min(world.yMin, room.WorldRect.yMin),
+                    Mathf.Max(world.xMax, room.WorldRect.xMax), Mathf.Max(world.yMax, room.WorldRect.yMax));
+            float scale = Mathf.Min((CanvasWidth - 2f * Padding) / Mathf.Max(world.width, 0.01f),
+                (CanvasHeight - 2f * Padding) / Mathf.Max(world.height, 0.01f));
+
+            foreach (var room in rooms)
+            {
+                var roomElement = new Label(room.Name);
+                roomElement.AddToClassList("map-screen__room");
+                Place(roomElement, room.WorldRect.xMin, room.WorldRect.yMax);
+                roomElement.style.width = room.WorldRect.width * scale;
+                roomElement.style.height = room.WorldRect.height * scale;
+                _canvas.Add(roomElement);
+            }
+
+            var marker = new VisualElement();
+            marker.AddToClassList("map-screen__player");
+            Place(marker, playerPosition.x, playerPosition.z);
+            _canvas.Add(marker);
+
+            // Canvas Y grows downwards, so the world's largest Z sits at the top padding.
+            void Place(VisualElement element, float worldX, float worldZ)
+            {
+                element.style.position = Position.Absolute;
+                element.style.left = Padding + (worldX - world.xMin) * scale;
+                element.style.top = Padding + (world.yMax - worldZ) * scale;
+            }
         }
     }
 }

@@ -32,7 +32,7 @@ namespace UI.Screens
 
             // RESUME takes the initial focus so confirming right away returns to the game. The
             // button order here sets the navigation order.
-            var resumeButton = UIFactory.MenuButton("RESUME", focused: true, () => OnResume?.Invoke());
+            var resumeButton = UIFactory.MenuButton("RESUME", focused: true, onClick: () => OnResume?.Invoke());
             panel.Add(resumeButton);
 
             var settingsButton = UIFactory.MenuButton("SETTINGS", onClick: () => OnSettings?.Invoke());

@@ -22,6 +22,8 @@ namespace UI.Screens
         public virtual void Show()
         {
             style.display = DisplayStyle.Flex;
+            // On the next scheduler tick, once shown, the button made with focused: true takes focus.
+            schedule.Execute(() => this.Q<Button>(null, "menu-button--focused")?.Focus());
         }
 
         public virtual void Hide()

@@ -1,0 +1,110 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UIElements;
+
+namespace ProtocolX14.Example
+{
+    /// <summary>
+    /// Does the Unity player's part: loads the game's scene, runs frames at 60 per second of game
+    /// time and feeds them the typed input commands.
+    /// </summary>
+    public sealed class Host
+    {
+        public const float FrameTime = 1f / 60f;
+        private readonly TextWriter _out;
+
+        public Host(TextWriter output)
+        {
+            _out = output;
+            Engine.Reset();
+            InputSystem.AddDevice<Keyboard>();
+            InputSystem.AddDevice<Mouse>();
+            Application.logMessageReceived -= Print;
+            Application.logMessageReceived += Print;
+            Engine.RegisterScene(GameScene.Build);
+            Engine.Start();
+        }
+
+        public bool Quit => Engine.QuitRequested;
+
+        private void Print(string message, string stackTrace, LogType type) =>
+            _out.WriteLine(type == LogType.Log ? message : $"[{type}] {message}");
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Quit; i++) Engine.Frame(FrameTime);
+        }
+
+        public void Wait(float seconds) => Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)));
+
+        /// <summary>Runs one typed command; false when the program should end.</summary>
+        public bool Execute(string line)
+        {
+            string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return !Quit;
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            try
+            {
+                return Run(parts[0].ToLowerInvariant(), arg);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            {
+                _out.WriteLine($"bad command '{line.Trim()}': {e.Message}");
+                return !Quit;
+            }
+        }
+
+        private bool Run(string command, string arg)
+        {
+            switch (command)
+            {
+                case "press": Keyboard.current.Press(arg); Frames(1); break;
+                case "release": Keyboard.current.Release(arg); Frames(1); break;
+                case "tap": Keyboard.current.Press(arg); Frames(1); Keyboard.current.Release(arg); Frames(1); break;
+                case "mouse":
+                    float[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    Mouse.current.SetPosition(new Vector2(xy[0], xy[1]));
+                    Frames(1);
+                    break;
+                case "lmb":
+                case "rmb":
+                    string button = command == "lmb" ? "left" : "right";
+                    if (arg == "down") Mouse.current.Press(button); else Mouse.current.Release(button);
+                    Frames(1);
+                    break;
+                case "click":
+                    if (!UIToolkitHost.Click(UiRoot(), arg)) _out.WriteLine($"no visible button '{arg}'");
+                    Frames(1);
+                    break;
+                case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "show": _out.Write(Show()); break;
+                case "quit": return false;
+                default: _out.WriteLine($"unknown command '{command}'"); break;
+            }
+            return !Quit;
+        }
+
+        public static VisualElement UiRoot() => UnityEngine.Object.FindFirstObjectByType<UI.HUDController>()?.GetComponent<UIDocument>().rootVisualElement;
+
+        /// <summary>The visible UI as text, then the player's state and the sounds playing.</summary>
+        public string Show()
+        {
+            var sb = new StringBuilder();
+            var root = UiRoot();
+            if (root != null) sb.Append(UIToolkitHost.Describe(root));
+            foreach (var doc in UnityEngine.Object.FindObjectsByType<UIDocument>(FindObjectsSortMode.None))
+                if (doc.rootVisualElement != root) sb.Append(UIToolkitHost.Describe(doc.rootVisualElement));
+            var player = GameObject.FindWithTag("Player");
+            if (player != null && player.TryGetComponent(out Health health))
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3}",
+                    health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position));
+            sb.AppendLine("sounds: " + string.Join(", ", AudioSource.Playing()));
+            return sb.ToString();
+        }
+    }
+}
