@@ -46,6 +46,7 @@ namespace UnityEngine
             _fixedAccumulator = 0;
             QuitRequested = false;
             Time.ResetClock();
+            PlayerPrefs.Reload();
             SceneManager.ClearHandlers();
         }
 

@@ -1,0 +1,9 @@
+namespace ProtocolX14.Example
+{
+    public static partial class GameScene
+    {
+        private static void BuildRooms()
+        {
+        }
+    }
+}
