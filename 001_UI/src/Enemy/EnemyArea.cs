@@ -88,7 +88,7 @@ namespace Enemy
             // as finished.
             _pendingSpawns--;
 
-            var go = Factory.GenericRuntimeFactory.Create(prefab, spawnPos);
+            var go = Factory.GenericRuntimeFactory.Create(prefab, spawnPos, Quaternion.identity);
             // A null enemy is reported as killed so the wave can still end when the prefab yields
             // nothing usable.
             if (!go) { OnEnemyKilled(null); yield break; }
