@@ -78,6 +78,9 @@ namespace UnityEngine.UIElements
                 case Slider s: value = Quote(s.label) + " = " + s.value.ToString("0.###", CultureInfo.InvariantCulture); break;
                 case DropdownField d: value = Quote(d.label) + " = " + Quote(d.value ?? ""); break;
                 case Image i when i.image != null || i.sprite != null: value = "(picture)"; break;
+                // A meter: an element filled to a percentage of its track.
+                case VisualElement m when m.style.width.value.unit == LengthUnit.Percent && m.style.width.keyword == StyleKeyword.Undefined:
+                    value = m.style.width.value.value.ToString("0.#", CultureInfo.InvariantCulture) + "%"; break;
                 default: return null;
             }
             var sb = new StringBuilder(e.GetType().Name);

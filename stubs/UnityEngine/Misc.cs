@@ -244,16 +244,28 @@ namespace UnityEngine
         /// <summary>Where the files are read from; the host may point it elsewhere.</summary>
         public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+        private static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+
+        /// <summary>Host side: an asset made in code (a prefab, blank placeholder art) served under a path.</summary>
+        public static void Add(string path, Object asset) => Assets[path] = asset;
+
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type type)
         {
+            if (Assets.TryGetValue(path, out var made) && made && type.IsInstanceOfType(made)) return made;
             string dir = Path.GetDirectoryName(Path.Combine(Root, path));
             if (!Directory.Exists(dir)) return null;
             string file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
             if (file == null) return null;
             string name = Path.GetFileName(path);
             if (type == typeof(TextAsset)) return new TextAsset(File.ReadAllText(file)) { name = name };
+            if (type == typeof(UIElements.StyleSheet))
+            {
+                var sheet = UIElements.StyleSheet.FromUss(File.ReadAllText(file));
+                sheet.name = name;
+                return sheet;
+            }
             if (type == typeof(UIElements.VisualTreeAsset))
             {
                 var asset = UIElements.VisualTreeAsset.FromUxml(File.ReadAllText(file));

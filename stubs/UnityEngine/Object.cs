@@ -121,7 +121,7 @@ namespace UnityEngine
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                         bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(SerializeReference), true);
                         if (serialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)) list.Add(f);
                     }
@@ -193,7 +193,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour Owner;
         internal object Waiting;
         internal float WaitUntilTime;
-        internal bool WaitRealtime;
         internal bool Done;
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { Owner = owner; Stack.Push(routine); }
     }
