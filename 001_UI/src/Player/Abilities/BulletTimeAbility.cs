@@ -70,6 +70,8 @@ namespace Player.Abilities
         {
             // Real time is used so the slow motion itself doesn't stretch its own duration.
             yield return new WaitForSecondsRealtime(duration);
+            // The pause screen's stopped time is left alone until it resumes.
+            yield return new WaitWhile(() => Time.timeScale == 0f);
 
             _slowdownCoroutine = null;
             StartCooldown(cooldown);
