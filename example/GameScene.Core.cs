@@ -106,6 +106,8 @@ namespace ProtocolX14.Example
             var defaultWeapon = Weapon<DefaultWeapon>("Default Weapon", 0.2f);
             var doubleWeapon = Weapon<DoubleWeapon>("Double Weapon", 0.25f, ("spread", 0.4f));
             var shotgun = Weapon<ShotgunWeapon>("Shotgun", 0.6f, ("pelletCount", 6), ("spreadAngle", 30f));
+            // Fortify boosts a single-shot DefaultWeapon, so its power-up holds one.
+            var cannon = Weapon<DefaultWeapon>("Heavy Cannon", 0.5f, ("projectileDamage", 20f));
 
             var scannerGo = Obj("Scanner", Vector3.zero, Player.transform);
             var scanner = Add<Scanner>(scannerGo, ("scanOrigin", hands.transform), ("obstacleLayers", (LayerMask)(1 << ObstacleLayer)),
@@ -131,8 +133,8 @@ namespace ProtocolX14.Example
                     abilityController = Ability<DashWithInvincibilityAbility>("Dash", ("playerController", controller), ("playerHealth", health), ("boostAmount", 4f), ("dashDuration", 0.2f)) },
                 new PowerUp { sourceEnemyName = "MeleeEnemy", displayName = "Scattergun", weapon = shotgun, durationInSeconds = 20f,
                     abilityController = Ability<BulletTimeAbility>("Bullet Time") },
-                new PowerUp { sourceEnemyName = "ShootingEnemy", displayName = "Bulwark", weapon = doubleWeapon, durationInSeconds = 20f,
-                    abilityController = Ability<FortressAbility>("Fortify", ("playerController", controller), ("playerHealth", health), ("weapon", defaultWeapon)) },
+                new PowerUp { sourceEnemyName = "ShootingEnemy", displayName = "Bulwark", weapon = cannon, durationInSeconds = 20f,
+                    abilityController = Ability<FortressAbility>("Fortify", ("playerController", controller), ("playerHealth", health), ("weapon", cannon)) },
                 new PowerUp { sourceEnemyName = "RobotEnemy", displayName = "Arc Gun", weapon = shotgun, durationInSeconds = 20f, abilityController = shock },
             };
             Add<PlayerPowerUpsController>(Player, ("powerUps", powerUps));
