@@ -43,7 +43,7 @@ namespace Player.Abilities
         /// </summary>
         public override void Deactivate()
         {
-            if (TimeManager.IsSlowMotionActive())
+            if (_slowdownCoroutine is not null)
             {
                 StopSlowdown();
             }
