@@ -200,6 +200,20 @@ namespace ProtocolX14.Tests
         }
 
         [Fact]
+        public void BulletTimeLeavesTimeStoppedUnderTheMenus()
+        {
+            var game = new Game().Do("wait 5");
+            Assert.Equal(0f, Time.timeScale);
+            float step = Time.fixedDeltaTime;
+            Gain(game.Do("click PLAY", "wait 0.5"), "MeleeEnemy").Do("tap space", "tap escape", "wait 2.5");
+            Assert.Contains("\"PAUSED\"", game.Show());
+            Assert.Equal(0f, Time.timeScale);
+            game.Do("click RESUME");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(step, Time.fixedDeltaTime);
+        }
+
+        [Fact]
         public void BoostSpeedAbilityAddsItsBoostToMovementWhileActive()
         {
             var game = Game.Playing();
