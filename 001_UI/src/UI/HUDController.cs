@@ -192,6 +192,8 @@ namespace UI
       // both pauses and closes the map.
       if (Keyboard.current != null && Keyboard.current.escapeKey.wasPressedThisFrame && _activeScreen == _map)
         CloseMap();
+      else if (Keyboard.current != null && Keyboard.current.mKey.wasPressedThisFrame && _activeScreen == _hud)
+        ShowMap();
 
       UpdateInteractionPrompt();
     }
@@ -427,6 +429,8 @@ namespace UI
       InputManager.DisablePlayerInput();
       _isPaused = false;
       SetMenuCursor();
+      // The pause overlay leaves the HUD shown beneath it, so it is hidden here too.
+      _hud.Hide();
       ShowScreen(_mainMenu);
     }
 

@@ -44,6 +44,7 @@ namespace UI.Screens
 
             AddCategory(scroll, "OTHER");
             AddRow(scroll, "ESC", "Pause");
+            AddRow(scroll, "M", "Map");
 
             panel.Add(scroll);
 
