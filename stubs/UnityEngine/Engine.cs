@@ -47,6 +47,8 @@ namespace UnityEngine
             QuitRequested = false;
             Time.ResetClock();
             PlayerPrefs.Reload();
+            Screen.Reset();
+            QualitySettings.Reset();
             SceneManager.ClearHandlers();
         }
 

@@ -181,6 +181,8 @@ namespace UnityEngine
         private static Resolution Make(int w, int h) => new Resolution { width = w, height = h, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
         public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
+        /// <summary>Host side: a new run opens the default window.</summary>
+        internal static void Reset() => SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
     }
 
     public static class QualitySettings
@@ -191,6 +193,8 @@ namespace UnityEngine
         public static int GetQualityLevel() => _level;
         public static void SetQualityLevel(int index) => _level = Mathf.Clamp(index, 0, names.Length - 1);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
+        /// <summary>Host side: a new run starts from the default level and vsync.</summary>
+        internal static void Reset() { _level = 2; vSyncCount = 1; }
     }
 
     /// <summary>Saved as key=value lines in PlayerPrefs.txt under Application.persistentDataPath.</summary>
