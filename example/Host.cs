@@ -63,9 +63,9 @@ namespace ProtocolX14.Example
         {
             switch (command)
             {
-                case "press": Keyboard.current.Press(arg); Frames(1); break;
+                case "press": Keyboard.current.Press(arg); Frames(1); KeyToUi(arg); break;
                 case "release": Keyboard.current.Release(arg); Frames(1); break;
-                case "tap": Keyboard.current.Press(arg); Frames(1); Keyboard.current.Release(arg); Frames(1); break;
+                case "tap": Keyboard.current.Press(arg); Frames(1); KeyToUi(arg); Keyboard.current.Release(arg); Frames(1); break;
                 case "mouse":
                     float[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
                     Mouse.current.SetPosition(new Vector2(xy[0], xy[1]));
@@ -76,6 +76,7 @@ namespace ProtocolX14.Example
                     string button = command == "lmb" ? "left" : "right";
                     if (arg == "down") Mouse.current.Press(button); else Mouse.current.Release(button);
                     Frames(1);
+                    if (arg == "down") PointerToUi(command == "lmb" ? 0 : 1);
                     break;
                 case "click":
                     if (!UIToolkitHost.Click(UiRoot(), arg)) _out.WriteLine($"no visible button '{arg}'");
@@ -87,6 +88,30 @@ namespace ProtocolX14.Example
                 default: _out.WriteLine($"unknown command '{command}'"); break;
             }
             return !Quit;
+        }
+
+        /// <summary>The UI hears a pressed key too, as KeyDown on its focused element when that is shown.</summary>
+        private static void KeyToUi(string key)
+        {
+            var focused = UiRoot()?.panel?.focusController.focusedElement as VisualElement;
+            if (focused != null && UIToolkitHost.IsShown(focused) && Enum.TryParse(key, true, out KeyCode code) && Enum.IsDefined(code))
+                UIToolkitHost.SendKeyDown(focused, code);
+        }
+
+        /// <summary>A mouse button going down sends PointerDown to the topmost shown element under the pointer.</summary>
+        private static void PointerToUi(int button)
+        {
+            Vector2 m = Mouse.current.position.ReadValue();
+            var at = new Vector2(m.x, Screen.height - m.y);
+            VisualElement hit = null;
+            foreach (var root in UIToolkitHost.Roots)
+                foreach (var e in root.Query<VisualElement>().ToList())
+                    if (e.pickingMode == PickingMode.Position && UIToolkitHost.IsShown(e) && e.worldBound.Contains(at)) hit = e;
+            if (hit == null) return;
+            using var down = PointerDownEvent.GetPooled();
+            down.position = at;
+            down.button = button;
+            hit.SendEvent(down);
         }
 
         public static VisualElement UiRoot() => UnityEngine.Object.FindFirstObjectByType<UI.HUDController>()?.GetComponent<UIDocument>().rootVisualElement;

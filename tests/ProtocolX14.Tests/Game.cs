@@ -17,9 +17,10 @@ namespace ProtocolX14.Tests
         public readonly StringWriter Log = new StringWriter();
         public readonly Host Host;
 
-        public Game()
+        /// <summary>A fresh run; keepPrefs keeps the settings file, as a second run of the program would.</summary>
+        public Game(bool keepPrefs = false)
         {
-            File.Delete(Path.Combine(Environment.GetEnvironmentVariable("PROTOCOLX14_DATA"), "PlayerPrefs.txt"));
+            if (!keepPrefs) File.Delete(Path.Combine(Environment.GetEnvironmentVariable("PROTOCOLX14_DATA"), "PlayerPrefs.txt"));
             Host = new Host(Log);
             Host.Frames(1);
         }
