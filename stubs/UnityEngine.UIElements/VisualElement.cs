@@ -247,8 +247,8 @@ namespace UnityEngine.UIElements
             {
                 float w = ResolveWidth();
                 float h = ResolveHeight(w);
-                float x = PixelsOr(StyleResolver.LengthOf(this, "left"), ParentWidth(), 0f);
-                float y = PixelsOr(StyleResolver.LengthOf(this, "top"), ParentHeight(), 0f);
+                float x = PixelsOr(StyleResolver.LengthOf(this, "left"), ParentWidth, 0f);
+                float y = PixelsOr(StyleResolver.LengthOf(this, "top"), ParentHeight, 0f);
                 return new Rect(x, y, w, h);
             }
         }
@@ -269,24 +269,24 @@ namespace UnityEngine.UIElements
         private float ParentWidth() => parent != null ? parent.ResolveWidth() : Panel.ScreenWidth;
         private float ParentHeight() => parent != null ? parent.ResolveHeight(parent.ResolveWidth()) : Panel.ScreenHeight;
 
-        private static float PixelsOr(Length? len, float reference, float fallback)
+        private static float PixelsOr(Length? len, Func<float> reference, float fallback)
         {
             if (len == null) return fallback;
             var l = len.Value;
-            return l.unit == LengthUnit.Percent ? reference * l.value / 100f : l.value;
+            return l.unit == LengthUnit.Percent ? reference() * l.value / 100f : l.value;
         }
 
         internal float ResolveWidth()
         {
             var w = StyleResolver.LengthOf(this, "width");
-            if (w != null) return PixelsOr(w, ParentWidth(), 0f);
+            if (w != null) return PixelsOr(w, ParentWidth, 0f);
             return ParentWidth();
         }
 
         internal float ResolveHeight(float width)
         {
             var h = StyleResolver.LengthOf(this, "height");
-            if (h != null) return PixelsOr(h, ParentHeight(), 0f);
+            if (h != null) return PixelsOr(h, ParentHeight, 0f);
             if (parent == null && _panel != null && _panel.visualTree == this) return Panel.ScreenHeight;
             if (_inline.aspectRatio.keyword == StyleKeyword.Undefined && _inline.aspectRatio.value.value > 0f)
                 return width / _inline.aspectRatio.value.value;
