@@ -39,11 +39,12 @@ namespace Player.Abilities
         }
 
         /// <summary>
-        /// Ends slow motion on expiry so time scale isn't left slowed once the power-up is lost.
+        /// Ends its own slow motion (not a menu's stopped time) on expiry so time scale isn't left
+        /// slowed once the power-up is lost.
         /// </summary>
         public override void Deactivate()
         {
-            if (TimeManager.IsSlowMotionActive())
+            if (_slowdownCoroutine is not null)
             {
                 StopSlowdown();
             }
