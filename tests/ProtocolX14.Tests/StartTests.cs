@@ -208,7 +208,10 @@ namespace ProtocolX14.Tests
             HUDController.ShowToast("Door jammed", ToastType.Warning);
             Assert.Contains("\"Door jammed\"", game.Do("wait 0.1").Show());
             Assert.NotNull(Host.UiRoot().Q(className: "toast--warning").Q(className: "icon--info-question"));
-            Assert.DoesNotContain("Door jammed", game.Do("wait 3").Show());
+            Assert.DoesNotContain("Door jammed", game.Do("wait 2.5").Show());
+            Assert.NotNull(Host.UiRoot().Q(className: "toast--fade-out"));
+            game.Do("wait 0.5");
+            Assert.Null(Host.UiRoot().Q(className: "toast"));
 
             string ran = "";
             HUDController.ShowConfirm("Eject?", "Sure?", () => ran += "confirm", () => ran += "cancel");
