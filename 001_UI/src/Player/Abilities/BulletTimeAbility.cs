@@ -39,7 +39,8 @@ namespace Player.Abilities
         }
 
         /// <summary>
-        /// Ends slow motion on expiry so time scale isn't left slowed once the power-up is lost.
+        /// Ends its own slow motion (not a menu's stopped time) on expiry so time scale isn't left
+        /// slowed once the power-up is lost.
         /// </summary>
         public override void Deactivate()
         {
