@@ -15,14 +15,13 @@ namespace ProtocolX14.Example
         /// <summary>Issue 7 gives each enemy and the boss its node sequence (GameScene.Behaviour.cs).</summary>
         static partial void AddBehaviour(GameObject enemy, string kind);
 
-        /// <summary>The encounter room's two enemies and the boss of the arena (a MockBoss that can die), joined to their areas.</summary>
+        /// <summary>The encounter room's two enemies and the boss of the arena (a MockBoss that can die), joined to their areas; roots, as shots damage the Health on the hit root.</summary>
         private static void BuildEnemies()
         {
-            var room = _encounterArea.transform.parent;
             Set(_encounterArea, "enemies", new List<Foe> {
-                Object.Instantiate(EnemyPrefab("MeleeEnemy"), new Vector3(-3, 0, 25), Quaternion.identity, room).GetComponent<Foe>(),
-                Object.Instantiate(EnemyPrefab("ShootingEnemy"), new Vector3(3, 0, 25), Quaternion.identity, room).GetComponent<Foe>() });
-            var boss = EnemyBody<MockBoss>(Obj("Boss", new Vector3(0, 0, 66), _bossArea.transform.parent, EnemyLayer), "Boss", 300f);
+                Object.Instantiate(EnemyPrefab("MeleeEnemy"), new Vector3(-3, 0, 25), Quaternion.identity).GetComponent<Foe>(),
+                Object.Instantiate(EnemyPrefab("ShootingEnemy"), new Vector3(3, 0, 25), Quaternion.identity).GetComponent<Foe>() });
+            var boss = EnemyBody<MockBoss>(Obj("Boss", new Vector3(0, 0, 66), null, EnemyLayer), "Boss", 300f);
             Add<MockBoss>(boss, ("ResetHealthOnDeath", false));
             Set(_bossArea, "boss", boss.GetComponent<Foe>());
             Set(_bossArea, "bossHealth", boss.GetComponent<Health>());
@@ -40,7 +39,7 @@ namespace ProtocolX14.Example
         private static GameObject EnemyBody<T>(GameObject go, string kind, float health) where T : Foe
         {
             Add<Health>(go, ("maxBaseHealth", health), ("maxBaseArmor", 0f));
-            Add<CapsuleCollider>(go);
+            Add<CapsuleCollider>(go, ("center", Vector3.up), ("height", 2f));
             Add<NavMeshAgent>(go);
             Add<MeshRenderer>(go);
             Add<T>(go, ("enemyName", kind));
