@@ -21,7 +21,7 @@ namespace ProtocolX14.Example
             Set(_encounterArea, "enemies", new List<Foe> {
                 Object.Instantiate(EnemyPrefab("MeleeEnemy"), new Vector3(-3, 0, 25), Quaternion.identity).GetComponent<Foe>(),
                 Object.Instantiate(EnemyPrefab("ShootingEnemy"), new Vector3(3, 0, 25), Quaternion.identity).GetComponent<Foe>() });
-            var boss = EnemyBody<MockBoss>(Obj("Boss", new Vector3(0, 0, 66), null, EnemyLayer), "Boss", 300f);
+            var boss = EnemyBody<MockBoss>(Obj("Boss", new Vector3(42, 0, 42), null, EnemyLayer), "Boss", 200f);
             Add<MockBoss>(boss, ("ResetHealthOnDeath", false));
             Set(_bossArea, "boss", boss.GetComponent<Foe>());
             Set(_bossArea, "bossHealth", boss.GetComponent<Health>());

@@ -15,8 +15,9 @@ namespace ProtocolX14.Example
             KeyGlow = new((Shader)null) { name = "KeyLocked" };
 
         /// <summary>
-        /// The hub at the start, the encounter room north, the wave room east, the vault behind a
-        /// key door west, a secret room behind the debug lock and the boss arena far north.
+        /// The hub at the start, the encounter room north (keys w+a), the wave room east (w+d), the
+        /// vault behind a key door west (a+s), a secret room behind the debug lock south (s+d) and
+        /// the boss arena north-east (w).
         /// </summary>
         private static void BuildRooms()
         {
@@ -33,7 +34,7 @@ namespace ProtocolX14.Example
             var waveDoor = Door<TwoPieceDoors>("WaveDoor", new Vector3(22, 0, 0), waveRoom, new Vector3(6, 3, 4),
                 ("slideAxis", Vector3.forward), ("doorOpenPlayer", Source(Obj("OpenSound", new Vector3(22, 0, 0), waveRoom), Clip("DoorOpen", 0.8f))),
                 ("doorClosePlayer", Source(Obj("CloseSound", new Vector3(22, 0, 0), waveRoom), Clip("DoorClose", 0.8f))));
-            var block = Box(Obj("BlockArea", new Vector3(25, 0, 0), waveRoom, 2), new Vector3(2, 4, 8), true);
+            var block = Box(Obj("BlockArea", new Vector3(24, 0, 0), waveRoom, 2), new Vector3(6, 4, 8), true);
             Add<WaveArea>(Area("WaveArea", new Vector3(31, 0, 0), waveRoom, 14), ("affectedDoors", new List<DoorController> { waveDoor }),
                 ("lockingLayers", (LayerMask)player), ("isRepeatable", true), ("blockArea", block),
                 ("encountersEnemyPrefabs", new List<EnemyEncounter> { new() { waves = { Wave(("DashingEnemy", 2)), Wave(("RobotEnemy", 1)) } } }),
@@ -42,25 +43,25 @@ namespace ProtocolX14.Example
 
             var vault = Room(rooms, "Vault", new Vector3(-30, 0, 0), 12, 12);
             Door<TopSlidingDoorController>("VaultDoor", new Vector3(-22, 0, 0), vault, new Vector3(6, 3, 4), ("doorKeys", new List<string> { "VAULT" }));
-            var key = Obj("VaultKey", new Vector3(-5, 0.5f, 5));
+            var key = Obj("VaultKey", new Vector3(-12, 0.5f, 0));
             Box(key, new Vector3(0.6f, 0.6f, 0.6f), true);
             Add<MeshRenderer>(key);
             Add<KeyItem>(key, ("key", "VAULT"));
             Add<PickupSpin>(key, ("target", key.transform));
 
-            var secret = Room(rooms, "SecretRoom", new Vector3(-30, 0, 30), 10, 10);
-            var secretDoor = Door<TopSlidingDoorController>("SecretDoor", new Vector3(-24, 0, 30), secret, new Vector3(6, 3, 4));
-            Add<DebugDoorLock>(Target("DebugDoorLock", new Vector3(-18, 0.5f, 30), 100f), ("doors", secretDoor));
-            Add<DebugKey>(Target("DebugKey", new Vector3(-18, 0.5f, 26), 10f), ("key", "LOCK"), ("keyInventory", Player.GetComponent<KeyInventory>()));
+            var secret = Room(rooms, "SecretRoom", new Vector3(0, 0, -30), 10, 10);
+            var secretDoor = Door<TopSlidingDoorController>("SecretDoor", new Vector3(0, 0, -24), secret, new Vector3(4, 3, 6));
+            Add<DebugDoorLock>(Target("DebugDoorLock", new Vector3(4, 0.5f, -18), 100f), ("doors", secretDoor));
+            Add<DebugKey>(Target("DebugKey", new Vector3(-4, 0.5f, -18), 10f), ("key", "LOCK"), ("keyInventory", Player.GetComponent<KeyInventory>()));
 
-            var arena = Room(rooms, "BossArena", new Vector3(0, 0, 60), 24, 24);
-            var hubDoor = Door<TopSlidingDoorController>("HubDoor", new Vector3(0, 0, 47), arena, new Vector3(4, 3, 6), ("doorKeys", new List<string> { "HUB_SHORTCUT" }));
-            var terminal = Obj("HubDoorTerminal", new Vector3(6, 0.5f, 42), arena, InteractableLayer);
+            var arena = Room(rooms, "BossArena", new Vector3(40, 0, 40), 24, 24);
+            var hubDoor = Door<TopSlidingDoorController>("HubDoor", new Vector3(27, 0, 27), arena, new Vector3(4, 3, 6), ("doorKeys", new List<string> { "HUB_SHORTCUT" }));
+            var terminal = Obj("HubDoorTerminal", new Vector3(24, 0.5f, 20), arena, InteractableLayer);
             Box(terminal, Vector3.one);
             Add<HubDoorUnlockTerminal>(terminal, ("targetDoor", hubDoor), ("emissiveRenderers", new Renderer[] { Add<MeshRenderer>(terminal) }));
-            _bossArea = Add<BossWaveArea>(Area("BossWaveArea", new Vector3(0, 0, 60), arena, 22), ("affectedDoors", new List<DoorController> { hubDoor }),
+            _bossArea = Add<BossWaveArea>(Area("BossWaveArea", new Vector3(40, 0, 40), arena, 22), ("affectedDoors", new List<DoorController> { hubDoor }),
                 ("lockingLayers", (LayerMask)player), ("waveDelay", 5f), ("spawningSeconds", 1f), ("enemySpawnParticleSystem", SpawnVfx()),
-                ("spawnAreas", new List<Collider> { SpawnArea(new Vector3(0, 0, 56), arena, 16) }),
+                ("spawnAreas", new List<Collider> { SpawnArea(new Vector3(40, 0, 36), arena, 16) }),
                 ("phases", new List<BossPhase> { Phase(1f, ("MeleeEnemy", 1)), Phase(0.5f, ("ShootingEnemy", 2)) }));
         }
 
