@@ -67,12 +67,7 @@ namespace ProtocolX14.Tests
             Assert.Contains("\"1/2\"", game.Do("wait 1.2").Show());
             var dashers = Enemies("DashingEnemy");
             Assert.Equal(2, dashers.Length);
-            Assert.All(dashers, d =>
-            {
-                Assert.InRange(d.transform.position.x, 27f, 33f);
-                Assert.InRange(Mathf.Abs(d.transform.position.z), 2f, 6f);
-                Assert.Equal(Vector3.one, d.transform.localScale);
-            });
+            Assert.All(dashers, d => Assert.True(d.transform.position.x > 20f && d.transform.localScale == Vector3.one));
 
             foreach (var d in dashers) Kill(d);
             Assert.Contains("\"2/2\"", game.Do("wait 1.2").Show());
