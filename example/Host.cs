@@ -78,7 +78,7 @@ namespace ProtocolX14.Example
                     Frames(1);
                     break;
                 case "click":
-                    if (!UIToolkitHost.Click(UiRoot(), arg)) _out.WriteLine($"no visible button '{arg}'");
+                    if (!UIToolkitHost.Click(arg)) _out.WriteLine($"no visible button '{arg}'");
                     Frames(1);
                     break;
                 case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
