@@ -1,10 +1,7 @@
-using System.Collections.Generic;
-using Doors;
 using Interaction;
 using Player;
 using UI.Terminal;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UIElements;
 using VFX;
 
@@ -12,45 +9,32 @@ namespace ProtocolX14.Example
 {
     public static partial class GameScene
     {
-        /// <summary>Items, upgrade terminals, the terminals, the hub door terminal, the shield core, the cheat and the effects, west of the start (x -10 .. -30).</summary>
+        /// <summary>Items, upgrade terminals, the terminals, the shield core, the cheat and the effects, west of the hub (x -10 .. -30).</summary>
         private static void BuildInteraction()
         {
             var root = Obj("Interaction", Vector3.zero).transform;
-            Item<FlatAmountUpgradeItem>("MaxHealthItem", new Vector3(-12, 0, -8), root, ("type", FlatUpgradeType.MaxHealth), ("bonusAmount", 50f));
-            Item<PercentageUpgradeItem>("ScanSpeedItem", new Vector3(-18, 0, -8), root, ("type", PercentageUpgradeType.ScannerSpeed), ("bonusAmount", 0.05f));
-            Item<ScannerUpgradeItem>("ScannerUpgradeItem", new Vector3(-24, 0, -8), root);
+            Item<FlatAmountUpgradeItem>("MaxHealthItem", new Vector3(-12, 0, -20), root, ("type", FlatUpgradeType.MaxHealth), ("bonusAmount", 50f));
+            Item<PercentageUpgradeItem>("ScanSpeedItem", new Vector3(-18, 0, -20), root, ("type", PercentageUpgradeType.ScannerSpeed), ("bonusAmount", 0.05f));
+            Item<ScannerUpgradeItem>("ScannerUpgradeItem", new Vector3(-24, 0, -20), root);
 
-            Station<FlatUpgradeTerminal>("MaxArmorTerminal", new Vector3(-12, 0, 8), root, ("type", FlatUpgradeType.MaxArmor), ("flatAmount", 10f));
-            Station<PercentageUpgradeTerminal>("PowerUpTerminal", new Vector3(-18, 0, 8), root, ("type", PercentageUpgradeType.PowerUp), ("percentageBonus", 0.05f));
-            var debug = Station<DebugUpgradeTerminal>("DebugUpgradeTerminal", new Vector3(-24, 0, 8), root, ("type", PercentageUpgradeType.ScannerSpeed));
+            Station<FlatUpgradeTerminal>("MaxArmorTerminal", new Vector3(-12, 0, 12), root, ("type", FlatUpgradeType.MaxArmor), ("flatAmount", 10f));
+            Station<PercentageUpgradeTerminal>("PowerUpTerminal", new Vector3(-18, 0, 12), root, ("type", PercentageUpgradeType.PowerUp), ("percentageBonus", 0.05f));
+            var debug = Station<DebugUpgradeTerminal>("DebugUpgradeTerminal", new Vector3(-24, 0, 12), root, ("type", PercentageUpgradeType.ScannerSpeed));
             Set(debug, "visualsRenderer", debug.GetComponent<Renderer>());
             Set(debug, "usedMaterial", new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = "TerminalUsed" });
 
             var view = Resources.Load<VisualTreeAsset>("UI/Terminal");
-            Terminal<TerminalInteractable>("Terminal", new Vector3(-12, 0, 0), root, view);
-            Terminal<MapTerminalInteractable>("MapTerminal", new Vector3(-18, 0, 0), root, view, ("mapPicture", Blank(1024, 512)));
-            Terminal<TutorialTerminalInteractable>("TutorialTerminal", new Vector3(-24, 0, 0), root, view);
-            Terminal<LoreTerminalInteractable>("LoreTerminal", new Vector3(-30, 0, 0), root, view);
-
-            // The hub terminal and the door it unlocks.
-            var door = Obj("HubDoor", new Vector3(-30, 0, 16), root);
-            var panel = Obj("Panel", door.transform.position, door.transform);
-            Box(panel, new Vector3(4, 3, 0.3f));
-            var relayObj = Obj("DoorTrigger", door.transform.position, door.transform);
-            Box(relayObj, new Vector3(4, 3, 4), true);
-            var relay = Add<TriggerRelay>(relayObj, ("onTriggerEnter", new UnityEvent<Collider>()), ("onTriggerStay", new UnityEvent<Collider>()), ("onTriggerExit", new UnityEvent<Collider>()));
-            Add<TopSlidingDoorController>(door, ("doorTransform", panel.transform), ("doorTrigger", relay),
-                ("allowedLayers", (LayerMask)(1 << PlayerLayer)), ("doorKeys", new List<string> { "HUB" }));
-            Add<DoorSpillVFX>(door);
-            var hub = Station<HubDoorUnlockTerminal>("HubDoorTerminal", new Vector3(-30, 0, 8), root, ("targetDoor", door.GetComponent<DoorController>()));
-            Set(hub, "emissiveRenderers", new[] { hub.GetComponent<Renderer>() });
+            Terminal<TerminalInteractable>("Terminal", new Vector3(-12, 0, -12), root, view);
+            Terminal<MapTerminalInteractable>("MapTerminal", new Vector3(-18, 0, -12), root, view, ("mapPicture", Blank(1024, 512)));
+            Terminal<TutorialTerminalInteractable>("TutorialTerminal", new Vector3(-24, 0, -12), root, view);
+            Terminal<LoreTerminalInteractable>("LoreTerminal", new Vector3(-30, 0, -12), root, view);
 
             // The shield core, breathing and sizzling as the boss's core does.
-            var core = Station<ShieldCoreInteractable>("ShieldCore", new Vector3(-12, 0, 16), root);
+            var core = Station<ShieldCoreInteractable>("ShieldCore", new Vector3(-12, 0, 20), root);
             var bag = Obj("CoreBag", core.transform.position, core.transform);
             Add<MeshRenderer>(bag);
             Add<BossOrganicPulse>(core.gameObject, ("pulseParts", new[] { bag.transform }), ("sizzleRenderers", new[] { core.GetComponent<Renderer>() }));
-            var blob = Obj("Blob", new Vector3(-20, 0, 16), root);
+            var blob = Obj("Blob", new Vector3(-20, 0, 20), root);
             Add<MeshRenderer>(blob);
             Add<EmissivePulse>(blob);
 
