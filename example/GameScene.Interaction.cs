@@ -55,7 +55,7 @@ namespace ProtocolX14.Example
             Add<PickupSpin>(go, ("target", art.transform));
         }
 
-        /// <summary>A console on the interactable layer, with its collider and screen.</summary>
+        /// <summary>A console on the interactable layer, with its collider and body.</summary>
         private static T Station<T>(string name, Vector3 at, Transform parent, params (string, object)[] fields) where T : Interactable
         {
             var go = Obj(name, at, parent, InteractableLayer);

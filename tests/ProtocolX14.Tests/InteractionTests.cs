@@ -56,6 +56,10 @@ namespace ProtocolX14.Tests
             Assert.Contains("\"Scanner upgraded: +10% range, +20% scan speed\"", game.Show());
             Assert.Equal(1.1f, PlayerScanner.scanRangePercentageBonus, 3);
             Assert.Null(GameObject.Find("ScannerUpgradeItem"));
+
+            At(game, -5f, 5f).Do("tap e", "wait 0.1");
+            Assert.Contains("\"Key: VAULT\"", game.Show());
+            Assert.Equal(1, PlayerManager.KeyInventory.CountOf("VAULT"));
         }
 
         [Fact]
