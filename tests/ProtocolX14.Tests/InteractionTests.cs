@@ -57,7 +57,7 @@ namespace ProtocolX14.Tests
             Assert.Equal(1.1f, PlayerScanner.scanRangePercentageBonus, 3);
             Assert.Null(GameObject.Find("ScannerUpgradeItem"));
 
-            At(game, -5f, 5f).Do("tap e", "wait 0.1");
+            At(game, -12f, 1f).Do("tap e", "wait 0.1");
             Assert.Contains("\"Key: VAULT\"", game.Show());
             Assert.Equal(1, PlayerManager.KeyInventory.CountOf("VAULT"));
         }
@@ -123,12 +123,12 @@ namespace ProtocolX14.Tests
             var game = Game.Playing();
             var terminal = GameObject.Find("HubDoorTerminal").GetComponent<Renderer>();
             var block = new MaterialPropertyBlock();
-            At(game, 6f, 40.5f).Do("tap e");
+            At(game, 24f, 18.5f).Do("tap e");
             terminal.GetPropertyBlock(block);
             Assert.Equal(new Color(0.35f, 0.56f, 0.89f) * 4f, block.GetColor("_EmissionColor"));
             Assert.Null(InteractionSubscriptionManager.Nearest);
 
-            At(game, 0f, 47f).Do("wait 1");
+            At(game, 27f, 27f).Do("wait 1");
             Assert.True(GameObject.Find("HubDoor").transform.Find("Panel").transform.position.y > 0.5f);
         }
 
