@@ -79,7 +79,7 @@ namespace ProtocolX14.Example
                     if (arg == "down") PointerToUi(command == "lmb" ? 0 : 1);
                     break;
                 case "click":
-                    if (!UIToolkitHost.Click(UiRoot(), arg)) _out.WriteLine($"no visible button '{arg}'");
+                    if (!UIToolkitHost.Click(arg)) _out.WriteLine($"no visible button '{arg}'");
                     Frames(1);
                     break;
                 case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
