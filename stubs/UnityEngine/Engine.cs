@@ -114,17 +114,8 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects() => Objects.Where(g => !g.destroyed && g.InScene).ToList();
 
-        /// <summary>The scene's behaviours in object order, lower DefaultExecutionOrder first.</summary>
         private static IEnumerable<MonoBehaviour> Behaviours() =>
-            SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>().ToList()).OrderBy(mb => ExecutionOrder(mb.GetType()));
-
-        private static readonly Dictionary<Type, int> ExecutionOrders = new Dictionary<Type, int>();
-        private static int ExecutionOrder(Type type)
-        {
-            if (!ExecutionOrders.TryGetValue(type, out int order))
-                ExecutionOrders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
-            return order;
-        }
+            SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>().ToList());
 
         internal static void Register(GameObject go, bool instantiated)
         {

@@ -52,13 +52,14 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        /// <summary>The required components that the object lacks come right after the new one, and wake first.</summary>
         public Component AddComponent(Type type)
         {
+            var c = (Component)Activator.CreateInstance(type, true);
+            AttachUnawoken(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            var c = (Component)Activator.CreateInstance(type, true);
-            AttachUnawoken(c);
             Engine.ComponentAdded(c);
             return c;
         }

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace Player
 {
-    [DefaultExecutionOrder(1)] // after Scanner, so LateUpdate sees this frame's hits
     public class ScanProgressTracker : MonoBehaviour
     {
         public event Action<float> OnProgressChanged;
