@@ -1,4 +1,4 @@
-// Stand-in for Unity's AI navigation (UnityEngine.AI): a NavMeshAgent that moves straight towards its destination at its speed each frame; SamplePosition returns the point itself.
+// Stand-in for Unity's AI navigation (UnityEngine.AI): a NavMeshAgent that moves straight towards its destination at its speed each frame (the engine steps it after Update) until it is within its stopping distance; SamplePosition returns the point itself.
 using UnityEngine;
 
 namespace UnityEngine.AI
@@ -62,14 +62,15 @@ namespace UnityEngine.AI
         public bool Warp(Vector3 position) { transform.position = position; _hasPath = false; return true; }
         public void Move(Vector3 offset) => transform.position += offset;
 
-        private void Update()
+        /// <summary>Run by the player loop once a frame, after Update.</summary>
+        internal void Step()
         {
             if (!_hasPath || isStopped) { velocity = Vector3.zero; return; }
             Vector3 pos = transform.position;
             Vector3 to = Flat(_destination) - Flat(pos);
             float dist = to.magnitude;
             if (dist <= Mathf.Max(stoppingDistance, 0.01f)) { velocity = Vector3.zero; return; }
-            float step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
+            float step = Mathf.Min(speed * Time.deltaTime, dist);
             Vector3 dir = to / dist;
             velocity = Time.deltaTime > 0 ? dir * speed : Vector3.zero;
             if (updatePosition) transform.position = pos + dir * Mathf.Max(step, 0f);

@@ -79,6 +79,8 @@ namespace UnityEngine
 
             RunStarts();
             ForEachBehaviour("Update");
+            foreach (var agent in SceneObjects().SelectMany(g => g.components.OfType<AI.NavMeshAgent>()).ToList())
+                if (agent.isActiveAndEnabled) agent.Step();
             RunInvokes();
             foreach (var mb in Behaviours().ToList())
                 foreach (var co in mb.coroutines.ToList())
