@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Object with fake null, Destroy, Instantiate (clones a hierarchy with its serialized fields) and object queries.
+// Stand-in for the Unity engine (UnityEngine): Object with fake null, Destroy, Instantiate (clones a hierarchy with its serialized fields, and the properties of built-in components) and object queries.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -122,13 +122,17 @@ namespace UnityEngine
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                        bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(SerializeReference), true);
+                        bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(SerializeReference), true)
+                            || (BuiltIn(t) && f.Name.EndsWith(">k__BackingField"));
                         if (serialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)) list.Add(f);
                     }
                 }
                 return SerializedFieldCache[type] = list.ToArray();
             }
         }
+
+        /// <summary>A built-in component (collider, agent, light...): its properties are its serialized state.</summary>
+        private static bool BuiltIn(Type t) => t.Assembly == typeof(Object).Assembly && typeof(Component).IsAssignableFrom(t) && !typeof(MonoBehaviour).IsAssignableFrom(t);
 
         private static void CopySerializedFields(object src, object dst, Dictionary<object, object> map)
         {

@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
-        private bool _enabled = true;
+        [SerializeField] private bool _enabled = true;
         public bool enabled { get => _enabled; set => _enabled = value; }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
