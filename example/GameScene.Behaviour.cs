@@ -128,8 +128,8 @@ namespace ProtocolX14.Example
             Add<BulletPatternSpawner>(shots, ("_gun", gun), ("_radius", 2f), ("enabled", false));
             bb.SetVariableValue("Shots", shots);
             var path = new List<GameObject>();
-            foreach (var p in new[] { new Vector3(-6, 0, 56), new Vector3(6, 0, 56), new Vector3(0, 0, 66) })
-                path.Add(Obj("BossPathPoint", p));
+            foreach (var p in new[] { new Vector3(-8, 0, -8), new Vector3(4, 0, -8), new Vector3(-2, 0, 4) })
+                path.Add(Obj("BossPathPoint", boss.transform.position + p));
             bb.SetVariableValue("Path", path);
             bb.SetVariableValue<GameObject>("DangerZone", null);
             bb.SetVariableValue("Mark", Obj("PlayerMark", boss.transform.position));

@@ -106,7 +106,8 @@ namespace ProtocolX14.Tests
             var game = Game.Playing();
             var boss = Agent("Boss");
             var player = GameScene.Player;
-            player.transform.position = new Vector3(-14, 0, 60);
+            Vector3 outside = boss.transform.position + new Vector3(-2, 0, -16);
+            player.transform.position = outside;
             boss.GetComponent<Foe>().EnterCombat();
             var points = Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None).Where(g => g.name == "BossPathPoint").Select(g => g.transform.position).ToList();
 
@@ -129,7 +130,7 @@ namespace ProtocolX14.Tests
 
             Until<RootPlayerAction>(game, boss);
             game.Do("press a", "wait 0.5");
-            Assert.Equal(new Vector3(-14, 0, 60), player.transform.position);
+            Assert.Equal(outside, player.transform.position);
 
             Until<ActivateDangerZoneAction>(game, boss);
             Assert.True(sphere.enabled);
@@ -148,7 +149,7 @@ namespace ProtocolX14.Tests
             Assert.Null(GameObject.Find("DangerZone(Clone)"));
             Assert.Equal(player.transform.position, GameObject.Find("HarmZone(Clone)").transform.position);
             game.Do("release a", "press a", "wait 0.3", "release a");
-            Assert.True(player.transform.position.x < -14.5f);
+            Assert.True(player.transform.position.x < outside.x - 0.5f);
         }
 
         [Fact]
@@ -180,8 +181,8 @@ namespace ProtocolX14.Tests
             Assert.DoesNotContain(Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None), p => p.name == "Enemy Projectile(Clone)");
 
             var boss = Agent("Boss");
-            player.position = new Vector3(-14, 0, 60);
-            boss.GetComponent<Health>().TakeDamage(180f);
+            player.position = boss.transform.position + new Vector3(-2, 0, -16);
+            boss.GetComponent<Health>().TakeDamage(boss.GetComponent<Health>().MaxHealth * 0.6f);
             game.Do("wait 1.2");
             foreach (var foe in Object.FindObjectsByType<Foe>(FindObjectsSortMode.None).Where(f => f.name != "Boss")) foe.GetComponent<Health>().TakeDamage(1000f);
             GameScene.Player.GetComponent<Health>().FillHealthToMax();
