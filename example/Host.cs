@@ -116,7 +116,7 @@ namespace ProtocolX14.Example
 
         public static VisualElement UiRoot() => UnityEngine.Object.FindFirstObjectByType<UI.HUDController>()?.GetComponent<UIDocument>().rootVisualElement;
 
-        /// <summary>The visible UI as text, then the player's state and the sounds playing.</summary>
+        /// <summary>The visible UI as text, then the player's state, the enemies, the damaging zones and rounds in flight, and the sounds playing.</summary>
         public string Show()
         {
             var sb = new StringBuilder();
@@ -128,6 +128,13 @@ namespace ProtocolX14.Example
             if (player != null && player.TryGetComponent(out Health health))
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3}",
                     health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position));
+            var foes = UnityEngine.Object.FindObjectsByType<Enemy.Enemy>(FindObjectsSortMode.None);
+            if (foes.Length > 0) sb.AppendLine("enemies: " + string.Join(", ", foes.Select(e => string.Format(CultureInfo.InvariantCulture,
+                "{0} {1} health {2:0.#}", e.EnemyName, e.transform.position, e.GetComponent<Health>().CurrentHealth))));
+            var zones = UnityEngine.Object.FindObjectsByType<HarmZone>(FindObjectsSortMode.None).Where(z => z.GetComponent<Collider>().enabled)
+                .Select(z => z.transform.root.name + " " + z.transform.position).ToList();
+            int rounds = UnityEngine.Object.FindObjectsByType<Weapons.BaseProjectile>(FindObjectsSortMode.None).Length;
+            if (zones.Count > 0 || rounds > 0) sb.AppendLine("hazards: " + string.Join(", ", zones.Append(rounds + " rounds in flight")));
             sb.AppendLine("sounds: " + string.Join(", ", AudioSource.Playing()));
             return sb.ToString();
         }
