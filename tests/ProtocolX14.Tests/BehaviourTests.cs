@@ -196,5 +196,25 @@ namespace ProtocolX14.Tests
             Assert.InRange(boss.GetComponents<AudioSource>().Single(s => s.clip.name == "Boss Roar").pitch, 0.95f, 1.05f);
             Assert.True(boss.transform.Find("Hazard").gameObject.activeSelf);
         }
+
+        [Fact]
+        public void HarmZoneHitsOncePerIntervalWhileInsideAndAtOnceOnComingBack()
+        {
+            var game = Game.Playing();
+            var hazard = Agent("Boss").transform.Find("Hazard").gameObject;
+            hazard.SetActive(true);
+            hazard.transform.position = new Vector3(0, 0, -6);
+            Transform player = GameScene.Player.transform;
+            player.position = hazard.transform.position + new Vector3(0, 0, -3);
+            game.Host.Frames(1);
+            Assert.Equal(95f, Armour);
+            game.Do("wait 0.9");
+            Assert.Equal(95f, Armour);
+            player.position += new Vector3(0, 0, -10);
+            game.Host.Frames(2);
+            player.position += new Vector3(0, 0, 10);
+            game.Host.Frames(1);
+            Assert.Equal(90f, Armour);
+        }
     }
 }
