@@ -23,7 +23,6 @@ namespace ProtocolX14.Example
             var agent = Add<BehaviorGraphAgent>(enemy);
             Add<InitializeBlackboard>(enemy);
             agent.BlackboardReference.SetVariableValue("Agent", enemy);
-            Add<EnemyAlertPulse>(enemy, ("enemyRenderer", Add<MeshRenderer>(enemy)));
             agent.Nodes = kind switch
             {
                 "Boss" => BossNodes(enemy, agent.BlackboardReference),
@@ -50,6 +49,7 @@ namespace ProtocolX14.Example
             Add<MeleeAttack>(enemy, ("mask", (LayerMask)(1 << PlayerLayer)), ("damage", dashing ? 8f : 12f), ("triggerRelay", relay));
             bb.SetVariableValue("Zone", zone);
             bb.SetVariableValue("Distance", 0f);
+            Add<EnemyAlertPulse>(enemy, ("enemyRenderer", Add<MeshRenderer>(enemy)));
 
             var nodes = new List<Node>
             {
