@@ -153,7 +153,7 @@ namespace ProtocolX14.Example
             move.canceled += controller.OnMove;
         }
 
-        /// <summary>A debug turret firing at a training dummy whose health changes are logged.</summary>
+        /// <summary>A debug turret firing at a training dummy whose health changes are logged; its rounds also hit a player in the line.</summary>
         private static void BuildFiringRange()
         {
             var dummy = Obj("Training Dummy", new Vector3(-40f, 0f, -20f), layer: ObstacleLayer);
@@ -161,7 +161,7 @@ namespace ProtocolX14.Example
             Box(dummy, new Vector3(1f, 2f, 1f));
             Add<HealthChangeLogger>(dummy);
             var bullet = Prefab("Turret Round");
-            Add<BaseProjectile>(bullet, ("hitLayers", (LayerMask)(1 << ObstacleLayer)));
+            Add<BaseProjectile>(bullet, ("hitLayers", (LayerMask)((1 << ObstacleLayer) | (1 << PlayerLayer))));
             var turret = Obj("Debug Turret", new Vector3(-40f, 1f, -30f));
             Add<DebugAutoGunController>(turret, ("projectile", bullet), ("shotDelay", 5f), ("damage", 15f));
         }
