@@ -103,7 +103,7 @@ namespace UnityEngine
             isGrounded = false;
             if (after.y + bottomOffset <= 0f)
             {
-                after.y = -bottomOffset;
+                after.y = 0f - bottomOffset;
                 isGrounded = true;
             }
             transform.position = after;
