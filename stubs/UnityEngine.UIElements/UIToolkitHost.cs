@@ -37,7 +37,7 @@ namespace UnityEngine.UIElements
         }
 
         /// <summary>
-        /// The visible elements that show something (text, buttons, fields, images), one per line, indented by
+        /// The visible elements that show something (text, buttons, fields, images, meters, coloured shapes), one per line, indented by
         /// their depth among the listed elements: Type#name.classes "text".
         /// </summary>
         public static string Describe(VisualElement root)
@@ -81,6 +81,10 @@ namespace UnityEngine.UIElements
                 // A meter: an element filled to a percentage of its track.
                 case VisualElement m when m.style.width.value.unit == LengthUnit.Percent && m.style.width.keyword == StyleKeyword.Undefined:
                     value = m.style.width.value.value.ToString("0.#", CultureInfo.InvariantCulture) + "%"; break;
+                // A shape: an element with no children, painted only by its background colour.
+                case VisualElement v when v.childCount == 0 && v.resolvedStyle.backgroundColor.a > 0f:
+                    Color c = v.resolvedStyle.backgroundColor;
+                    value = $"(shape #{Mathf.RoundToInt(c.r * 255f):X2}{Mathf.RoundToInt(c.g * 255f):X2}{Mathf.RoundToInt(c.b * 255f):X2})"; break;
                 default: return null;
             }
             var sb = new StringBuilder(e.GetType().Name);
