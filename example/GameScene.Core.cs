@@ -38,7 +38,7 @@ namespace ProtocolX14.Example
             var cameraController = Add<CameraController>(camera);
             Add<CameraManager>(managers, ("_cameraController", cameraController));
 
-            var profile = ScriptableObject.CreateInstance<VolumeProfile>();
+            var profile = ScreenProfile = ScriptableObject.CreateInstance<VolumeProfile>();
             profile.Add<Vignette>();
             profile.Add<Bloom>();
             profile.Add<ChromaticAberration>();
@@ -54,12 +54,15 @@ namespace ProtocolX14.Example
                 ("playerHealth", Player.GetComponent<Health>()));
 
             var hud = Obj("HUD", Vector3.zero);
+            Texture2D crosshair = Blank(32, 32), hitMarker = Blank(48, 48);
+            crosshair.name = "Crosshair";
+            hitMarker.name = "Hit Marker";
             Add<UIDocument>(hud);
             Add<HUDController>(hud, ("playerHealth", Player.GetComponent<Health>()), ("keyInventory", Player.GetComponent<KeyInventory>()),
                 ("playerEquipment", Player.GetComponent<PlayerEquipment>()), ("scanner", Player.GetComponentInChildren<Scanner>(true)),
                 ("scanProgressTracker", Player.GetComponentInChildren<ScanProgressTracker>(true)),
                 ("powerUpsController", Player.GetComponent<PlayerPowerUpsController>()), ("cameraController", cameraController),
-                ("cursorTexture", Blank(32, 32)), ("cursorHitTexture", Blank(48, 48)), ("screenEffectsController", effects),
+                ("cursorTexture", crosshair), ("cursorHitTexture", hitMarker), ("screenEffectsController", effects),
                 ("globalAudioManager", audio), ("styleSheet", Resources.Load<StyleSheet>("UI/HUD")));
 
             BuildFiringRange();
