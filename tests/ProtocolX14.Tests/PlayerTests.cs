@@ -18,7 +18,7 @@ namespace ProtocolX14.Tests
     {
         private static Transform P => GameScene.Player.transform;
         private static Health PlayerHealth => GameScene.Player.GetComponent<Health>();
-        private static Camera Cam => Camera.main;
+        private static UnityEngine.Camera Cam => UnityEngine.Camera.main;
 
         /// <summary>The typed command that puts the pointer over a point of the world.</summary>
         private static string PointAt(Vector3 world)
@@ -130,25 +130,11 @@ namespace ProtocolX14.Tests
             powerUps.ActivatePowerUp("DashingEnemy");
             game.Do("lmb down", "lmb up");
             Assert.Equal(2, Count("Player Projectile(Clone)"));
+            powerUps.ActivatePowerUp("MeleeEnemy");
+            game.Do("wait 1", "lmb down", "lmb up");
+            Assert.Equal(6, Count("Player Projectile(Clone)"));
         }
     
-        private static Vignette Vignette => GetProfileOverride<Vignette>();
-
-        private static T GetProfileOverride<T>() where T : UnityEngine.Rendering.VolumeComponent
-        {
-            var effects = Object.FindFirstObjectByType<ScreenEffectsController>();
-            var profile = (UnityEngine.Rendering.VolumeProfile)typeof(ScreenEffectsController)
-                .GetField("volumeProfile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(effects);
-            profile.TryGet(out T component);
-            return component;
-        }
-
-        private static bool Flashing(string bar, string variant) =>
-            Hud.Q(bar).Q(className: "bar__flash-overlay").ClassListContains("bar__flash--" + variant);
-
-        private static string[] Markers() => Hud.Query(className: "damage-direction__indicator--visible").ToList()
-            .SelectMany(e => e.GetClasses()).Where(c => c.EndsWith("--top") || c.EndsWith("--bottom") || c.EndsWith("--left") || c.EndsWith("--right")).ToArray();
-
         /// <summary>Waits, frame by frame, until the player's health object reports a change.</summary>
         private static void WaitForHit(Game game)
         {
@@ -164,24 +150,28 @@ namespace ProtocolX14.Tests
             P.position = new Vector3(-39.6f, 0f, -21.5f);
             WaitForHit(game);
             game.Host.Frames(1);
-            Assert.Contains("VisualElement.bar__fill 85%", game.Show());
-            Assert.True(Flashing("health-bar", "damage") && Flashing("armor-bar", "damage"));
-            Assert.Equal(new Color(0.8f, 0.1f, 0.05f, 1f), Vignette.color.value);
+            string shown = game.Show();
+            Assert.Contains("VisualElement.bar__fill 100%\nVisualElement.bar__flash-overlay.bar__flash--damage (shape #FF3B30)\n" +
+                "VisualElement.bar__fill 85%\nVisualElement.bar__flash-overlay.bar__flash--damage (shape #FF3B30)", shown);
+            Assert.Contains("damage-direction__indicator--bottom.damage-direction__indicator--visible (shape", shown);
+            Assert.Matches(@"screen: vignette 0\.1\d #CC1A0D", shown);
+            Assert.Contains("sounds: Player Hurt", shown);
             Assert.NotEqual(Followed(), Cam.transform.position);
-            Assert.Equal(new[] { "damage-direction__indicator--bottom" }, Markers());
 
             game.Do("wait 2");
-            Assert.Empty(Markers());
+            Assert.DoesNotContain("damage-direction", game.Show());
             PlayerHealth.Repair(5f);
             game.Host.Frames(1);
-            Assert.True(Flashing("armor-bar", "heal"));
-            Assert.Equal(new Color(0f, 0.6f, 0.7f, 1f), Vignette.color.value);
+            shown = game.Show();
+            Assert.Contains("bar__fill 90%\nVisualElement.bar__flash-overlay.bar__flash--heal (shape #34E0B0)", shown);
+            Assert.Matches(@"screen: vignette 0\.1\d #0099B2", shown);
 
             PlayerHealth.TakeDamage(170f);
             game.Do("wait 0.5");
-            Assert.Contains("VisualElement.bar__fill 20%", game.Show());
-            Assert.Equal(new Color(0.5f, 0f, 0f, 1f), Vignette.color.value);
-            Assert.True(Vignette.intensity.value > 0.05f);
+            shown = game.Show();
+            Assert.Contains("VisualElement.bar__fill 20%", shown);
+            Assert.Matches(@"screen: vignette 0\.\d+ #800000", shown);
+            Assert.DoesNotContain("vignette 0.00", shown);
         }
 
         [Fact]
@@ -192,16 +182,94 @@ namespace ProtocolX14.Tests
             WaitForHit(game);
             P.position = Vector3.zero;
             game.Do("wait 4.9");
-            Assert.Equal(85f, PlayerHealth.CurrentArmor);
-            bool barsFlashed = false;
+            Assert.Contains("armour 85", game.Show());
+            var shown = new List<string>();
             for (int i = 0; i < 120; i++)
             {
                 game.Host.Frames(1);
-                barsFlashed |= Flashing("armor-bar", "heal") || Flashing("health-bar", "heal");
+                shown.Add(game.Show());
             }
-            Assert.False(barsFlashed);
-            Assert.Equal(100f, PlayerHealth.CurrentArmor);
-            Assert.Contains("VisualElement.bar__fill 100%", game.Show());
+            Assert.Contains(shown, s => s.Contains("#0099B2"));
+            Assert.DoesNotContain(shown, s => s.Contains("bar__flash--heal"));
+            Assert.Contains("VisualElement.bar__fill 100%\nVisualElement.bar__fill 100%", shown.Last());
+            Assert.Contains("armour 100", shown.Last());
+        }
+
+        [Fact]
+        public void Camera()
+        {
+            var game = Game.Playing();
+            game.Do("press d", "wait 0.5", "release d");
+            Assert.True((Followed() - Cam.transform.position).magnitude < 0.001f);
+            Assert.True(Vector3.Angle(Cam.transform.forward, P.position - Cam.transform.position) < 0.1f);
+
+            CameraManager.SetZoomOffset(4f, 8f);
+            game.Do("wait 0.25");
+            Assert.True((Followed(14f) - Cam.transform.position).magnitude < 0.2f);
+            game.Do("wait 0.5");
+            Assert.True((Followed(16f) - Cam.transform.position).magnitude < 0.001f);
+
+            Object.FindFirstObjectByType<CameraController>().Shake(0.5f, 0.2f);
+            game.Do("wait 0.1");
+            Assert.True((Followed(16f) - Cam.transform.position).magnitude > 0.001f);
+            game.Do("wait 0.2");
+            Assert.True((Followed(16f) - Cam.transform.position).magnitude < 0.001f);
+        }
+
+        [Fact]
+        public void LaserSightAndFlashlight()
+        {
+            var game = Game.Playing();
+            var laser = GameScene.Player.GetComponent<LineRenderer>();
+            Transform hands = P.Find("Hands");
+            game.Do(PointAt(new Vector3(0f, 0f, 10f)), "wait 0.3");
+            Assert.True(laser.enabled);
+            Assert.Equal(hands.position, laser.GetPosition(0));
+            Assert.Equal(hands.position + hands.forward * 15f, laser.GetPosition(1));
+
+            var wall = new GameObject("Wall") { layer = GameScene.ObstacleLayer };
+            wall.transform.position = new Vector3(0f, 1f, 5f);
+            wall.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
+            game.Do("wait 0.1");
+            Assert.Equal(4.5f, laser.GetPosition(1).z, 3);
+
+            game.Do("tap escape");
+            Assert.False(laser.enabled);
+            game.Do("click RESUME", "wait 0.1");
+            Assert.True(laser.enabled);
+
+            var light = P.Find("Flashlight").GetComponent<Light>();
+            float Flicker()
+            {
+                var seen = new List<float>();
+                for (int i = 0; i < 60; i++) { game.Host.Frames(1); seen.Add(light.intensity); }
+                Assert.InRange(seen.Average(), 4.5f, 5.5f);
+                return seen.Zip(seen.Skip(1), (a, b) => Mathf.Abs(b - a)).Sum();
+            }
+            float calm = Flicker();
+            Assert.True(calm > 0f);
+            PlayerHealth.TakeDamage(175f);
+            Assert.True(Flicker() > 4f * calm);
+
+            game.Do("rmb down", "wait 0.1");
+            Assert.InRange(light.intensity, 6.5f, 8.5f);
+            Assert.Equal(new Color(0.6f, 1f, 1f), light.color);
+            game.Do("rmb up", "wait 0.1");
+            Assert.Equal(Color.white, light.color);
+        }
+
+        [Fact]
+        public void HealthLoggerAndAutoGun()
+        {
+            var game = Game.Playing();
+            string[] Logged() => game.Log.ToString().Split('\n').Where(l => l.StartsWith("[\"Training Dummy\"")).ToArray();
+            Assert.Empty(Logged());
+            // The turret fires every 5 s; its round takes 1 s to reach the dummy.
+            game.Do("wait 5");
+            Assert.Equal(new[] { "[\"Training Dummy\" armor]: 35/50", "[\"Training Dummy\" health]: 1000/1000" }, Logged());
+            game.Do("wait 5");
+            Assert.Equal("[\"Training Dummy\" armor]: 20/50", Logged()[2]);
+            Assert.Equal(4, Logged().Length);
         }
     }
 }
