@@ -5,9 +5,7 @@ using Enemy;
 using Player;
 using Player.PowerUps;
 using ProtocolX14.Example;
-using UI;
 using UnityEngine;
-using UnityEngine.Rendering.Universal;
 using UnityEngine.UIElements;
 using Weapons;
 using Xunit;
@@ -45,7 +43,7 @@ namespace ProtocolX14.Tests
 
         private static VisualElement Hud => Host.UiRoot();
 
-        private static float StaminaShown(Game game)
+        private static float StaminaShown()
         {
             var bar = Hud.Q("stamina-bar");
             return UIToolkitHost.IsShown(bar) ? bar.Q(className: "bar__fill").style.width.value.value : -1f;
@@ -59,6 +57,9 @@ namespace ProtocolX14.Tests
             Vector3 camForward = Vector3.ProjectOnPlane(Cam.transform.forward, Vector3.up).normalized;
             Assert.InRange(Vector3.Dot(P.position, camForward), 4.5f, 5.5f);
             Assert.InRange(Vector3.Cross(camForward, P.position).magnitude, 0f, 0.05f);
+            Assert.Equal(0f, P.position.y);
+            P.position += Vector3.up * 3f;
+            game.Do("wait 1");
             Assert.Equal(0f, P.position.y);
 
             Vector3 aim = P.position + Cam.transform.right * 4f;
@@ -81,22 +82,22 @@ namespace ProtocolX14.Tests
         {
             var game = Game.Playing();
             var sprint = GameScene.Player.GetComponent<PlayerSprint>();
-            Assert.Equal(-1f, StaminaShown(game));
+            Assert.Equal(-1f, StaminaShown());
 
             game.Do("press w", "press leftShift", "wait 1");
             Vector3 walked = P.position;
             Assert.InRange(walked.magnitude, 7.5f, 8.5f);
-            Assert.InRange(StaminaShown(game), 70f, 80f);
+            Assert.InRange(StaminaShown(), 70f, 80f);
 
             game.Do("release leftShift", "release w", "wait 3");
             Assert.Equal(sprint.MaxStamina, sprint.CurrentStamina);
-            Assert.Equal(-1f, StaminaShown(game));
+            Assert.Equal(-1f, StaminaShown());
 
             CombatState.EnterCombat(CombatMode.Encounter);
             game.Do("press w", "press leftShift", "wait 1", "release w", "release leftShift");
             CombatState.ExitCombat(CombatMode.Encounter);
             Assert.InRange((P.position - walked).magnitude, 4.5f, 5.5f);
-            Assert.Equal(-1f, StaminaShown(game));
+            Assert.Equal(-1f, StaminaShown());
         }
 
         [Fact]
@@ -270,6 +271,70 @@ namespace ProtocolX14.Tests
             game.Do("wait 5");
             Assert.Equal("[\"Training Dummy\" armor]: 20/50", Logged()[2]);
             Assert.Equal(4, Logged().Length);
+        }
+    
+        // ---- the rules the jobs rest on ----
+
+        [Theory]
+        [InlineData(RechargeMode.Burst, 100f)]
+        [InlineData(RechargeMode.Gradual, 75f)]
+        [InlineData(RechargeMode.Accelerating, 79.2f)]
+        public void ArmourRefillsInItsModeFiveSecondsAfterTheLastHit(RechargeMode mode, float afterOneSecond)
+        {
+            var game = Game.Playing();
+            typeof(ArmorRecharge).GetField("_rechargeMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(GameScene.Player.GetComponent<ArmorRecharge>(), mode);
+            PlayerHealth.TakeDamage(20f);
+            game.Do("wait 3");
+            PlayerHealth.TakeDamage(20f);
+            game.Do("wait 4.9");
+            Assert.Equal(60f, PlayerHealth.CurrentArmor);
+            game.Do("wait 1.1");
+            Assert.InRange(PlayerHealth.CurrentArmor, afterOneSecond - 1f, afterOneSecond + 0.5f);
+        }
+
+        [Fact]
+        public void SprintStopsWhenStaminaRunsOutAndRestartsOnceItRegainsTheMinimum()
+        {
+            var game = Game.Playing();
+            var sprint = GameScene.Player.GetComponent<PlayerSprint>();
+            game.Do("press w", "press leftShift", "wait 4.1");
+            Assert.False(sprint.IsSprinting);
+            Assert.Equal(0f, sprint.CurrentStamina);
+            game.Do("wait 1.2");
+            Assert.False(sprint.IsSprinting);
+            game.Do("wait 0.4");
+            Assert.True(sprint.IsSprinting);
+        }
+
+        [Fact]
+        public void ProjectilesStopAtTheFirstTargetOrAtTheirRangeAndSpreadByWeapon()
+        {
+            var game = Game.Playing();
+            Health near = Target(new Vector3(0f, 0f, 6f)), far = Target(new Vector3(0f, 0f, 10f));
+            game.Do(PointAt(new Vector3(0f, 0f, 6f)), "wait 0.3", "lmb down", "lmb up", "wait 1");
+            Assert.Equal(90f, near.CurrentArmor);
+            Assert.Equal(100f, far.CurrentArmor);
+
+            Object.Destroy(near.gameObject);
+            Object.Destroy(far.gameObject);
+            game.Do("lmb down", "lmb up", "wait 0.5");
+            Assert.Equal(1, Count("Player Projectile(Clone)"));
+            game.Do("wait 0.2");
+            Assert.Equal(0, Count("Player Projectile(Clone)"));
+
+            var powerUps = GameScene.Player.GetComponent<PlayerPowerUpsController>();
+            powerUps.ActivatePowerUp("DashingEnemy");
+            game.Do("lmb down", "lmb up");
+            var twins = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None).Select(b => b.transform).ToArray();
+            Assert.Equal(0.8f, (twins[0].position - twins[1].position).magnitude, 3);
+            Assert.Equal(twins[0].forward, twins[1].forward);
+
+            powerUps.ActivatePowerUp("MeleeEnemy");
+            game.Do("wait 1", "lmb down", "lmb up");
+            var yaws = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None)
+                .Select(b => Mathf.Round(Vector3.SignedAngle(P.forward, b.transform.forward, Vector3.up))).OrderBy(a => a);
+            Assert.Equal(new[] { -15f, -9f, -3f, 3f, 9f, 15f }, yaws);
         }
     }
 }
