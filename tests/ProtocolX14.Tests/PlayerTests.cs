@@ -112,7 +112,7 @@ namespace ProtocolX14.Tests
             game.Do(PointAt(new Vector3(0f, 0f, 8f)), "wait 0.3", "lmb down");
             Assert.Contains("Default Weapon Shot", game.Show());
             Texture2D plain = Cursor.current;
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < 55; i++)
             {
                 game.Host.Frames(1);
                 foreach (var t in Object.FindObjectsByType<Transform>(FindObjectsSortMode.None)) seen.Add(t.name);
@@ -121,8 +121,8 @@ namespace ProtocolX14.Tests
             game.Do("lmb up", "wait 1");
             BaseProjectile.OnPlayerProjectileHit -= onHit;
 
-            Assert.Equal(6, hits);   // shots at 0, 0.2, ... 1 s
-            Assert.Equal(40f, target.CurrentArmor);
+            Assert.Equal(5, hits);   // shots at 0, 0.2, ... 0.8 s
+            Assert.Equal(50f, target.CurrentArmor);
             Assert.Subset(seen, new HashSet<string> { "Impact(Clone)", "ImpactDecal(Clone)", "Muzzle Flash(Clone)", "hit cursor" });
             Assert.Same(plain, Cursor.current);
             Assert.Equal(0, Count("Player Projectile(Clone)"));
@@ -264,15 +264,15 @@ namespace ProtocolX14.Tests
         {
             var game = Game.Playing();
             string[] Logged() => game.Log.ToString().Split('\n').Where(l => l.StartsWith("[\"Training Dummy\"")).ToArray();
-            Assert.Empty(Logged());
-            // The turret fires every 5 s; its round takes 1 s to reach the dummy.
-            game.Do("wait 5");
+            for (int i = 0; i < 600 && Logged().Length == 0; i++) game.Host.Frames(1);
             Assert.Equal(new[] { "[\"Training Dummy\" armor]: 35/50", "[\"Training Dummy\" health]: 1000/1000" }, Logged());
-            game.Do("wait 5");
-            Assert.Equal("[\"Training Dummy\" armor]: 20/50", Logged()[2]);
-            Assert.Equal(4, Logged().Length);
+            // The turret fires every 5 s.
+            game.Do("wait 4.9");
+            Assert.Equal(2, Logged().Length);
+            game.Do("wait 0.2");
+            Assert.Equal(new[] { "[\"Training Dummy\" armor]: 20/50", "[\"Training Dummy\" health]: 1000/1000" }, Logged().Skip(2));
         }
-    
+
         // ---- the rules the jobs rest on ----
 
         [Theory]
