@@ -116,7 +116,7 @@ namespace ProtocolX14.Example
 
         public static VisualElement UiRoot() => UnityEngine.Object.FindFirstObjectByType<UI.HUDController>()?.GetComponent<UIDocument>().rootVisualElement;
 
-        /// <summary>The visible UI as text, then the player's state, the screen's vignette, the cursor and the sounds playing.</summary>
+        /// <summary>The visible UI as text, then the player's state (facing: yaw in degrees), the screen's vignette, the cursor and the sounds playing.</summary>
         public string Show()
         {
             var sb = new StringBuilder();
@@ -126,8 +126,8 @@ namespace ProtocolX14.Example
                 if (doc.rootVisualElement != root) sb.Append(UIToolkitHost.Describe(doc.rootVisualElement));
             var player = GameObject.FindWithTag("Player");
             if (player != null && player.TryGetComponent(out Health health))
-                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3}",
-                    health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position));
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3} facing {4:0}°",
+                    health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position, player.transform.eulerAngles.y));
             if (GameScene.ScreenProfile != null && GameScene.ScreenProfile.TryGet(out UnityEngine.Rendering.Universal.Vignette vignette))
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "screen: vignette {0:0.00} #{1:X2}{2:X2}{3:X2}", vignette.intensity.value,
                     Mathf.RoundToInt(vignette.color.value.r * 255f), Mathf.RoundToInt(vignette.color.value.g * 255f), Mathf.RoundToInt(vignette.color.value.b * 255f)));
