@@ -71,10 +71,18 @@ namespace ProtocolX14.Tests
             Assert.Contains("RESUME", game.Show());
             Assert.Equal(before, P.position);
 
-            game.Do("click RESUME", "wait 0.2");
-            GameScene.Player.GetComponent<PlayerController>().SetPlayerRooted();
+            game.Do("click RESUME", "tap m", "press d", "wait 0.5", "release d");
+            Assert.Contains("DECK MAP", game.Show());
+            Assert.Equal(before, P.position);
+
+            game.Do("tap escape", "wait 0.2");
+            var controller = GameScene.Player.GetComponent<PlayerController>();
+            controller.SetPlayerRooted();
             game.Do("press d", "wait 0.5", "release d");
-            Assert.Equal(before.x, P.position.x, 3);
+            Assert.Equal(before, P.position);
+            controller.SetPlayerUnRooted();
+            game.Do("press d", "wait 0.5", "release d");
+            Assert.NotEqual(before, P.position);
         }
 
         [Fact]
@@ -204,10 +212,16 @@ namespace ProtocolX14.Tests
             Assert.True((Followed() - Cam.transform.position).magnitude < 0.001f);
             Assert.True(Vector3.Angle(Cam.transform.forward, P.position - Cam.transform.position) < 0.1f);
 
-            CameraManager.SetZoomOffset(4f, 8f);
-            game.Do("wait 0.25");
+            // Fortify (the Bulwark power-up, held on Space) zooms out by 4 at 5 units a second.
+            GameScene.Player.GetComponent<PlayerPowerUpsController>().ActivatePowerUp("ShootingEnemy");
+            game.Do("press space", "wait 0.4");
             Assert.True((Followed(14f) - Cam.transform.position).magnitude < 0.2f);
             game.Do("wait 0.5");
+            Assert.True((Followed(16f) - Cam.transform.position).magnitude < 0.001f);
+            game.Do("release space", "wait 1");
+            Assert.True((Followed() - Cam.transform.position).magnitude < 0.001f);
+            CameraManager.SetZoomOffset(4f, 40f);
+            game.Do("wait 0.1");
             Assert.True((Followed(16f) - Cam.transform.position).magnitude < 0.001f);
 
             Object.FindFirstObjectByType<CameraController>().Shake(0.5f, 0.2f);
