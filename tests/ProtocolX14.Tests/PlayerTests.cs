@@ -139,9 +139,16 @@ namespace ProtocolX14.Tests
             powerUps.ActivatePowerUp("DashingEnemy");
             game.Do("lmb down", "lmb up");
             Assert.Equal(2, Count("Player Projectile(Clone)"));
+            var twins = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None).Select(b => b.transform).ToArray();
+            Assert.Equal(0.8f, (twins[0].position - twins[1].position).magnitude, 3);
+            Assert.Equal(twins[0].forward, twins[1].forward);
+
             powerUps.ActivatePowerUp("MeleeEnemy");
             game.Do("wait 1", "lmb down", "lmb up");
             Assert.Equal(6, Count("Player Projectile(Clone)"));
+            var yaws = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None)
+                .Select(b => Mathf.Round(Vector3.SignedAngle(P.forward, b.transform.forward, Vector3.up))).OrderBy(a => a);
+            Assert.Equal(new[] { -15f, -9f, -3f, 3f, 9f, 15f }, yaws);
         }
     
         /// <summary>Waits, frame by frame, until the player's health object reports a change.</summary>
@@ -322,7 +329,7 @@ namespace ProtocolX14.Tests
         }
 
         [Fact]
-        public void ProjectilesStopAtTheFirstTargetOrAtTheirRangeAndSpreadByWeapon()
+        public void ProjectilesStopAtTheFirstTargetOrAtTheirRange()
         {
             var game = Game.Playing();
             Health near = Target(new Vector3(0f, 0f, 6f)), far = Target(new Vector3(0f, 0f, 10f));
@@ -336,19 +343,6 @@ namespace ProtocolX14.Tests
             Assert.Equal(1, Count("Player Projectile(Clone)"));
             game.Do("wait 0.2");
             Assert.Equal(0, Count("Player Projectile(Clone)"));
-
-            var powerUps = GameScene.Player.GetComponent<PlayerPowerUpsController>();
-            powerUps.ActivatePowerUp("DashingEnemy");
-            game.Do("lmb down", "lmb up");
-            var twins = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None).Select(b => b.transform).ToArray();
-            Assert.Equal(0.8f, (twins[0].position - twins[1].position).magnitude, 3);
-            Assert.Equal(twins[0].forward, twins[1].forward);
-
-            powerUps.ActivatePowerUp("MeleeEnemy");
-            game.Do("wait 1", "lmb down", "lmb up");
-            var yaws = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None)
-                .Select(b => Mathf.Round(Vector3.SignedAngle(P.forward, b.transform.forward, Vector3.up))).OrderBy(a => a);
-            Assert.Equal(new[] { -15f, -9f, -3f, 3f, 9f, 15f }, yaws);
         }
     }
 }
