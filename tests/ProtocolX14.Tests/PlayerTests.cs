@@ -244,16 +244,16 @@ namespace ProtocolX14.Tests
             var game = Game.Playing();
             var laser = GameScene.Player.GetComponent<LineRenderer>();
             Transform hands = P.Find("Hands");
-            game.Do(PointAt(new Vector3(0f, 0f, 10f)), "wait 0.3");
+            game.Do(PointAt(new Vector3(-10f, 0f, 0f)), "wait 0.3");
             Assert.True(laser.enabled);
             Assert.Equal(hands.position, laser.GetPosition(0));
             Assert.Equal(hands.position + hands.forward * 15f, laser.GetPosition(1));
 
             var wall = new GameObject("Wall") { layer = GameScene.ObstacleLayer };
-            wall.transform.position = new Vector3(0f, 1f, 5f);
-            wall.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
+            wall.transform.position = new Vector3(-5f, 1f, 0f);
+            wall.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 4f);
             game.Do("wait 0.1");
-            Assert.Equal(4.5f, laser.GetPosition(1).z, 3);
+            Assert.Equal(-4.5f, laser.GetPosition(1).x, 3);
 
             game.Do("tap escape");
             Assert.False(laser.enabled);
@@ -319,6 +319,7 @@ namespace ProtocolX14.Tests
         {
             var game = Game.Playing();
             var sprint = GameScene.Player.GetComponent<PlayerSprint>();
+            P.position = new Vector3(-100f, 0f, -100f);   // open ground, away from the rooms' combat areas
             game.Do("press w", "press leftShift", "wait 4.1");
             Assert.False(sprint.IsSprinting);
             Assert.Equal(0f, sprint.CurrentStamina);
