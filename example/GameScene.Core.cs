@@ -38,7 +38,7 @@ namespace ProtocolX14.Example
             var cameraController = Add<CameraController>(camera);
             Add<CameraManager>(managers, ("_cameraController", cameraController));
 
-            var profile = ScriptableObject.CreateInstance<VolumeProfile>();
+            var profile = ScreenProfile = ScriptableObject.CreateInstance<VolumeProfile>();
             profile.Add<Vignette>();
             profile.Add<Bloom>();
             profile.Add<ChromaticAberration>();
@@ -54,12 +54,15 @@ namespace ProtocolX14.Example
                 ("playerHealth", Player.GetComponent<Health>()));
 
             var hud = Obj("HUD", Vector3.zero);
+            Texture2D crosshair = Blank(32, 32), hitMarker = Blank(48, 48);
+            crosshair.name = "Crosshair";
+            hitMarker.name = "Hit Marker";
             Add<UIDocument>(hud);
             Add<HUDController>(hud, ("playerHealth", Player.GetComponent<Health>()), ("keyInventory", Player.GetComponent<KeyInventory>()),
                 ("playerEquipment", Player.GetComponent<PlayerEquipment>()), ("scanner", Player.GetComponentInChildren<Scanner>(true)),
                 ("scanProgressTracker", Player.GetComponentInChildren<ScanProgressTracker>(true)),
                 ("powerUpsController", Player.GetComponent<PlayerPowerUpsController>()), ("cameraController", cameraController),
-                ("cursorTexture", Blank(32, 32)), ("cursorHitTexture", Blank(48, 48)), ("screenEffectsController", effects),
+                ("cursorTexture", crosshair), ("cursorHitTexture", hitMarker), ("screenEffectsController", effects),
                 ("globalAudioManager", audio), ("styleSheet", Resources.Load<StyleSheet>("UI/HUD")));
 
             BuildFiringRange();
@@ -155,7 +158,7 @@ namespace ProtocolX14.Example
             move.canceled += controller.OnMove;
         }
 
-        /// <summary>A debug turret firing at a training dummy whose health changes are logged.</summary>
+        /// <summary>A debug turret firing at a training dummy whose health changes are logged; its rounds also hit a player in the line.</summary>
         private static void BuildFiringRange()
         {
             var dummy = Obj("Training Dummy", new Vector3(-40f, 0f, -20f), layer: ObstacleLayer);
@@ -163,7 +166,7 @@ namespace ProtocolX14.Example
             Box(dummy, new Vector3(1f, 2f, 1f));
             Add<HealthChangeLogger>(dummy);
             var bullet = Prefab("Turret Round");
-            Add<BaseProjectile>(bullet, ("hitLayers", (LayerMask)(1 << ObstacleLayer)));
+            Add<BaseProjectile>(bullet, ("hitLayers", (LayerMask)((1 << ObstacleLayer) | (1 << PlayerLayer))));
             var turret = Obj("Debug Turret", new Vector3(-40f, 1f, -30f));
             Add<DebugAutoGunController>(turret, ("projectile", bullet), ("shotDelay", 5f), ("damage", 15f));
         }

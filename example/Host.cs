@@ -116,7 +116,7 @@ namespace ProtocolX14.Example
 
         public static VisualElement UiRoot() => UnityEngine.Object.FindFirstObjectByType<UI.HUDController>()?.GetComponent<UIDocument>().rootVisualElement;
 
-        /// <summary>The visible UI as text, then the player's state, the enemies, the damaging zones and rounds in flight, and the sounds playing.</summary>
+        /// <summary>The visible UI as text, then the player's state (facing: yaw in degrees), the enemies, the damaging zones and rounds in flight, the screen's vignette, the cursor and the sounds playing.</summary>
         public string Show()
         {
             var sb = new StringBuilder();
@@ -126,8 +126,8 @@ namespace ProtocolX14.Example
                 if (doc.rootVisualElement != root) sb.Append(UIToolkitHost.Describe(doc.rootVisualElement));
             var player = GameObject.FindWithTag("Player");
             if (player != null && player.TryGetComponent(out Health health))
-                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3}",
-                    health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position));
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: health {0:0.#}/{1:0.#} armour {2:0.#} position {3} facing {4:0}°",
+                    health.CurrentHealth, health.MaxHealth, health.CurrentArmor, player.transform.position, player.transform.eulerAngles.y));
             var foes = UnityEngine.Object.FindObjectsByType<Enemy.Enemy>(FindObjectsSortMode.None);
             if (foes.Length > 0) sb.AppendLine("enemies: " + string.Join(", ", foes.Select(e => string.Format(CultureInfo.InvariantCulture,
                 "{0} {1} health {2:0.#}", e.EnemyName, e.transform.position, e.GetComponent<Health>().CurrentHealth))));
@@ -135,6 +135,11 @@ namespace ProtocolX14.Example
                 .Select(z => z.transform.root.name + " " + z.transform.position).ToList();
             int rounds = UnityEngine.Object.FindObjectsByType<Weapons.BaseProjectile>(FindObjectsSortMode.None).Length;
             if (zones.Count > 0 || rounds > 0) sb.AppendLine("hazards: " + string.Join(", ", zones.Append(rounds + " rounds in flight")));
+            if (GameScene.ScreenProfile != null && GameScene.ScreenProfile.TryGet(out UnityEngine.Rendering.Universal.Vignette vignette))
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "screen: vignette {0:0.00} #{1:X2}{2:X2}{3:X2}", vignette.intensity.value,
+                    Mathf.RoundToInt(vignette.color.value.r * 255f), Mathf.RoundToInt(vignette.color.value.g * 255f), Mathf.RoundToInt(vignette.color.value.b * 255f)));
+            var cursor = Cursor.current;
+            sb.AppendLine("cursor: " + (cursor == null ? "system" : $"{(string.IsNullOrEmpty(cursor.name) ? "made at runtime" : cursor.name)} {cursor.width}x{cursor.height}"));
             sb.AppendLine("sounds: " + string.Join(", ", AudioSource.Playing()));
             return sb.ToString();
         }
