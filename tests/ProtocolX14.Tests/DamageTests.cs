@@ -1,42 +1,47 @@
-using System.IO;
+using ProtocolX14.Combat;
 using ProtocolX14.Example;
-using UnityEngine;
 using Xunit;
 
 namespace ProtocolX14.Tests
 {
     public class DamageTests
     {
-        private static Health SpawnHealth(float armour, float health)
+        [Fact]
+        public void HitOnThePlayersHealthTakesArmourFirstThenHealthAndALethalHitRaisesDeath()
         {
-            new Host(TextWriter.Null);
-            var go = new GameObject("Target");
-            var h = go.AddComponent<Health>();
-            h.SetMaxArmor(armour);
-            h.SetMaxHealth(health);
-            Engine.Frame(Host.FrameTime);
-            return h;
+            Game.Playing();
+            var health = GameScene.Player.GetComponent<Health>();
+            int deaths = 0;
+            health.OnDeath += () => deaths++;
+
+            health.TakeDamage(130f);
+            Assert.Equal(0f, health.CurrentArmor);
+            Assert.Equal(70f, health.CurrentHealth);
+
+            health.AddFortify(0.5f);
+            health.TakeDamage(20f);
+            Assert.Equal(60f, health.CurrentHealth);
+
+            health.RemoveFortify();
+            health.TakeDamage(500f);
+            Assert.Equal(0f, health.CurrentHealth);
+            Assert.Equal(1, deaths);
         }
 
         [Fact]
-        public void HitOnHealthTakesArmourFirstThenHealthAndALethalHitRaisesDeath()
+        public void ArmourEndingAtZeroReachesHealthWithNoOverflowAndOnlyZeroHealthIsLethal()
         {
-            Health h = SpawnHealth(20f, 100f);
-            int deaths = 0;
-            h.OnDeath += () => deaths++;
+            DamageResult exact = DamageResolver.Apply(20f, 50f, 20f);
+            Assert.True(exact.ReachedHealth);
+            Assert.Equal(50f, exact.Health);
+            Assert.False(exact.IsLethal);
 
-            h.TakeDamage(30f);
-            Assert.Equal(0f, h.CurrentArmor);
-            Assert.Equal(90f, h.CurrentHealth);
+            DamageResult kept = DamageResolver.Apply(20f, 50f, 10f);
+            Assert.False(kept.ReachedHealth);
+            Assert.Equal(10f, kept.Armor);
 
-            h.AddFortify(0.5f);
-            h.TakeDamage(20f);
-            Assert.Equal(80f, h.CurrentHealth);
-
-            h.RemoveFortify();
-            h.TakeDamage(500f);
-            Assert.Equal(0f, h.CurrentHealth);
-            Assert.Equal(1, deaths);
+            Assert.True(DamageResolver.Apply(0f, 5f, 10f, 0.5f).IsLethal);
+            Assert.False(DamageResolver.Apply(0f, 5f, 8f, 0.5f).IsLethal);
         }
     }
 }
