@@ -12,7 +12,6 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit { position = sourcePosition, distance = 0f, hit = true };
@@ -33,20 +32,13 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public int avoidancePriority { get; set; } = 50;
         public bool updateRotation { get; set; } = true;
         public bool updatePosition { get; set; } = true;
-        public bool autoBraking { get; set; } = true;
         public bool isStopped { get; set; }
-        public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
         public bool pathPending => false;
         public bool hasPath => _hasPath;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
         public Vector3 velocity { get; set; }
-        public Vector3 desiredVelocity => _hasPath && !isStopped ? (_destination - transform.position).normalized * speed : Vector3.zero;
-        public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
-        public Vector3 steeringTarget => _destination;
         public Vector3 destination { get => _destination; set => SetDestination(value); }
         public float remainingDistance => _hasPath ? Vector3.Distance(Flat(transform.position), Flat(_destination)) : 0f;
 

@@ -10,10 +10,8 @@ namespace UnityEngine.InputSystem.Controls
 
         public ButtonControl(string name) : base(name) { }
 
-        public bool isPressed => _pressed;
         /// <summary>True in the update in which the button went down (also if it went up again in it).</summary>
         public bool wasPressedThisFrame => _pressedUpdate == InputSystem.updateCount;
-        public bool wasReleasedThisFrame => _releasedUpdate == InputSystem.updateCount;
         public float ReadValue() => _pressed ? 1f : 0f;
 
         internal override object ValueObject => ReadValue();

@@ -138,7 +138,6 @@ namespace UnityEngine.InputSystem
         public bool IsPressed() => _enabled && _pressed;
         public bool WasPressedThisFrame() => _enabled && _pressedUpdate == InputSystem.updateCount;
         public bool WasReleasedThisFrame() => _enabled && _releasedUpdate == InputSystem.updateCount;
-        public bool WasPerformedThisFrame() => WasPressedThisFrame();
 
         /// <summary>The current value (default while disabled). Button values are floats; the WASD composite gives Vector2.</summary>
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(_enabled ? _value : null, this);
@@ -349,7 +348,6 @@ namespace UnityEngine.InputSystem
             public bool performed => phase == InputActionPhase.Performed;
             public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(_value, action);
-            public bool ReadValueAsButton() => ReadValue<float>() >= PressPoint;
             public object ReadValueAsObject() => _value;
             public override string ToString() => $"{{ action={action} phase={phase} value={_value} }}";
         }

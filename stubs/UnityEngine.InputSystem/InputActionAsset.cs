@@ -9,7 +9,6 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputActionMap> _maps = new List<InputActionMap>();
 
-        public IReadOnlyList<InputActionMap> actionMaps => _maps;
         public bool enabled => _maps.Any(m => m.enabled);
 
         /// <summary>The map with this name (case-insensitive), or null (or an exception when asked to throw).</summary>

@@ -34,7 +34,6 @@ namespace UnityEngine.InputSystem
             private readonly int _index;
             internal BindingSyntax(InputAction action, int index) { _action = action; _index = index; }
             public InputBinding binding => _action.bindings[_index];
-            public BindingSyntax WithName(string bindingName) { _action.RenameBinding(_index, bindingName); return this; }
         }
 
         /// <summary>Returned by AddCompositeBinding: With(part, path) adds a part such as ("Up", "&lt;Keyboard&gt;/w").</summary>

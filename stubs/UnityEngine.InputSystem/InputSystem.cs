@@ -48,14 +48,6 @@ namespace UnityEngine.InputSystem
             return device;
         }
 
-        /// <summary>Removes a device: its pending changes are dropped and it stops being current.</summary>
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (device == null || !s_devices.Remove(device)) return;
-            s_queue.RemoveAll(e => e.control.device == device);
-            device.OnRemoved();
-            EvaluateActions();
-        }
 
         /// <summary>
         /// Applies the changes queued since the last update, one at a time, updating the
@@ -113,7 +105,6 @@ namespace UnityEngine.InputSystem
         private readonly Dictionary<string, InputControl> _controls = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
 
         public string name { get; protected set; }
-        public IReadOnlyCollection<InputControl> allControls => _controls.Values;
 
         protected T Add<T>(T control) where T : InputControl
         {

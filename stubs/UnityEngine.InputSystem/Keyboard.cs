@@ -38,17 +38,8 @@ namespace UnityEngine.InputSystem
         public KeyControl this[string keyName] =>
             TryGetChildControl(keyName) as KeyControl ?? throw new ArgumentException($"Unknown key '{keyName}'.", nameof(keyName));
 
-        public KeyControl aKey => this["a"];
-        public KeyControl dKey => this["d"];
-        public KeyControl eKey => this["e"];
         public KeyControl mKey => this["m"];
-        public KeyControl sKey => this["s"];
-        public KeyControl wKey => this["w"];
-        public KeyControl spaceKey => this["space"];
-        public KeyControl enterKey => this["enter"];
-        public KeyControl tabKey => this["tab"];
         public KeyControl escapeKey => this["escape"];
-        public KeyControl leftShiftKey => this["leftShift"];
 
         /// <summary>Host: the key goes down at the next InputSystem.Update().</summary>
         public void Press(string keyName) => InputSystem.Queue(this[keyName], true);

@@ -11,7 +11,6 @@ namespace UnityEngine.Rendering
         public T value;
         public bool overrideState;
         public VolumeParameter(T value, bool overrideState = false) { this.value = value; this.overrideState = overrideState; }
-        public void Override(T v) { value = v; overrideState = true; }
     }
     public class ClampedFloatParameter : VolumeParameter<float> { public ClampedFloatParameter(float v, float min, float max, bool o = false) : base(v, o) { } }
     public class MinFloatParameter : VolumeParameter<float> { public MinFloatParameter(float v, float min, bool o = false) : base(v, o) { } }
@@ -42,9 +41,7 @@ namespace UnityEngine.Rendering
     public class Volume : Behaviour
     {
         public VolumeProfile profile { get; set; }
-        public VolumeProfile sharedProfile { get; set; }
         public float weight { get; set; } = 1f;
-        public bool isGlobal { get; set; } = true;
     }
 }
 
@@ -54,7 +51,6 @@ namespace UnityEngine.Rendering.Universal
     {
         public ColorParameter color = new ColorParameter(Color.black);
         public ClampedFloatParameter intensity = new ClampedFloatParameter(0f, 0f, 1f);
-        public ClampedFloatParameter smoothness = new ClampedFloatParameter(0.2f, 0.01f, 1f);
     }
     public sealed class Bloom : VolumeComponent
     {
@@ -68,8 +64,6 @@ namespace UnityEngine.Rendering.Universal
     public sealed class ColorAdjustments : VolumeComponent
     {
         public ClampedFloatParameter saturation = new ClampedFloatParameter(0f, -100f, 100f);
-        public FloatParameter postExposure = new FloatParameter(0f);
-        public ColorParameter colorFilter = new ColorParameter(Color.white);
     }
 
     /// <summary>A decal: its fade and size are kept, nothing is drawn.</summary>

@@ -27,7 +27,6 @@ namespace UnityEngine.UIElements
     {
         private string _text = "";
         public virtual string text { get => _text; set => _text = value ?? ""; }
-        public bool enableRichText { get; set; } = true;
 
         internal override float ContentHeight()
         {
@@ -114,23 +113,6 @@ namespace UnityEngine.UIElements
             }
         }
 
-        /// <summary>Scrolls so the child's top is at the top of the view.</summary>
-        public void ScrollTo(VisualElement child)
-        {
-            if (child == null || !_content.Contains(child)) return;
-            float y = 0f;
-            for (var e = child; e != null && e != _content; e = e.parent)
-            {
-                var p = e.parent;
-                if (p == null) break;
-                foreach (var sibling in p._children)
-                {
-                    if (sibling == e) break;
-                    if (sibling.resolvedStyle.display != DisplayStyle.None) y += sibling.layout.height;
-                }
-            }
-            scrollOffset = new Vector2(_scrollOffset.x, y);
-        }
     }
 
     public interface INotifyValueChanged<T>
@@ -170,7 +152,6 @@ namespace UnityEngine.UIElements
             hierarchy.Add(_labelElement);
         }
 
-        public Label labelElement => _labelElement;
         public string label { get => _labelElement.text; set => _labelElement.text = value; }
 
         public virtual TValueType value
@@ -253,7 +234,6 @@ namespace UnityEngine.UIElements
         public Texture image { get; set; }
         public Sprite sprite { get; set; }
         public ScaleMode scaleMode { get; set; } = ScaleMode.ScaleToFit;
-        public Color tintColor { get; set; } = Color.white;
         public Rect uv { get; set; } = new Rect(0, 0, 1, 1);
 
         /// <summary>With auto height, the picture keeps its proportions at the resolved width.</summary>

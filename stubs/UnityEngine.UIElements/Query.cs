@@ -83,16 +83,7 @@ namespace UnityEngine.UIElements
             return list.Count > 0 ? list[list.Count - 1] : null;
         }
 
-        public T AtIndex(int index)
-        {
-            var list = ToList();
-            return index >= 0 && index < list.Count ? list[index] : null;
-        }
 
-        public void ForEach(Action<T> funcCall)
-        {
-            foreach (var e in ToList()) funcCall(e);
-        }
 
         public UQueryBuilder<T> Build() => this;
     }

@@ -27,10 +27,8 @@ namespace UnityEngine.UIElements
         }
 
         public string name { get; set; }
-        public object userData { get; set; }
         public string tooltip { get; set; }
         public PickingMode pickingMode { get; set; } = PickingMode.Position;
-        public string viewDataKey { get; set; }
 
         // ---- tree ----
         public VisualElement parent { get; internal set; }
@@ -83,22 +81,8 @@ namespace UnityEngine.UIElements
             return false;
         }
 
-        public void BringToFront()
-        {
-            if (parent == null) return;
-            parent._children.Remove(this);
-            parent._children.Add(this);
-        }
 
-        public void SendToBack()
-        {
-            if (parent == null) return;
-            parent._children.Remove(this);
-            parent._children.Insert(0, this);
-        }
 
-        /// <summary>Asks for a redraw; there is no renderer in the stand-in, so nothing is drawn.</summary>
-        public void MarkDirtyRepaint() { }
 
         /// <summary>The physical children of an element, bypassing contentContainer.</summary>
         public readonly struct Hierarchy
@@ -180,9 +164,7 @@ namespace UnityEngine.UIElements
         }
 
         public void RemoveFromClassList(string className) => _classes.Remove(className);
-        public void ClearClassList() => _classes.Clear();
         public bool ClassListContains(string cls) => _classes.Contains(cls);
-        public void ToggleInClassList(string className) => EnableInClassList(className, !ClassListContains(className));
 
         public void EnableInClassList(string className, bool enable)
         {
@@ -204,7 +186,6 @@ namespace UnityEngine.UIElements
         }
 
         // ---- enabled ----
-        public bool enabledSelf => _enabledSelf;
         public bool enabledInHierarchy => _enabledSelf && (parent == null || parent.enabledInHierarchy);
         public void SetEnabled(bool value) => _enabledSelf = value;
 
@@ -264,7 +245,6 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public Rect contentRect { get { var l = layout; return new Rect(0, 0, l.width, l.height); } }
 
         private float ParentWidth() => parent != null ? parent.ResolveWidth() : Panel.ScreenWidth;
         private float ParentHeight() => parent != null ? parent.ResolveHeight(parent.ResolveWidth()) : Panel.ScreenHeight;
@@ -344,8 +324,6 @@ namespace UnityEngine.UIElements
     public abstract class Focusable : CallbackEventHandler
     {
         public bool focusable { get; set; }
-        public int tabIndex { get; set; }
-        public bool delegatesFocus { get; set; }
         public abstract bool canGrabFocus { get; }
         public abstract FocusController focusController { get; }
         public abstract void Focus();

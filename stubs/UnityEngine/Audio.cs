@@ -29,15 +29,10 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
-        public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public float dopplerLevel { get; set; } = 1f;
         public int priority { get; set; } = 128;
-        public AudioRolloffMode rolloffMode { get; set; }
-        public bool ignoreListenerPause { get; set; }
 
         public bool isPlaying
         {
@@ -63,19 +58,13 @@ namespace UnityEngine
             _startedPitch = pitch;
         }
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
         public void Stop() => _playing = false;
         public void Pause() => _playing = false;
-        public void UnPause() => _playing = true;
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
             if (c == null) return;
             OneShots.Add((c, Time.unscaledTime, c.length / Mathf.Max(Mathf.Abs(pitch), 0.01f)));
-        }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume = 1f)
-        {
-            if (c != null) OneShots.Add((c, Time.unscaledTime, c.length));
         }
 
         /// <summary>Host side: names of the clips sounding now, from sources and one-shots.</summary>

@@ -368,11 +368,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float maximumDeltaTime { get; set; } = 0.3333f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -413,13 +410,10 @@ namespace UnityEngine
     {
         public static void Log(object message) => Application.Emit(LogType.Log, message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Application.Emit(LogType.Warning, message?.ToString() ?? "Null");
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Application.Emit(LogType.Error, message?.ToString() ?? "Null");
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Application.Emit(LogType.Exception, e.ToString());
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void DrawLine(Vector3 a, Vector3 b) { }
@@ -436,13 +430,8 @@ namespace UnityEngine
         /// <summary>Every Debug line; the host prints them.</summary>
         public static event LogCallback logMessageReceived;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
-        public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static string productName => "Protocol X14";
-        public static int targetFrameRate { get; set; } = -1;
-        public static string dataPath => AppContext.BaseDirectory;
         public static string persistentDataPath
         {
             get
@@ -480,8 +469,6 @@ namespace UnityEngine.SceneManagement
         public Scene(int buildIndex) { this.buildIndex = buildIndex; }
         public int buildIndex { get; }
         public string name => "Scene" + buildIndex;
-        public bool isLoaded => true;
-        public bool IsValid() => true;
     }
 
     public static class SceneManager

@@ -32,8 +32,6 @@ namespace UnityEngine
         public SizeOverLifetimeModule sizeOverLifetime { get; } = new SizeOverLifetimeModule();
         public ColorOverLifetimeModule colorOverLifetime { get; } = new ColorOverLifetimeModule();
         public bool isPlaying => _playing && (looping || Time.time - _startedAt < duration + startLifetime);
-        public bool isEmitting => isPlaying;
-        public bool IsAlive() => isPlaying;
         public int particleCount { get; private set; }
         public void Play()
         {
@@ -128,18 +126,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public void SetBool(string name, bool v) => _params[name] = v;
-        public bool GetBool(string name) => _params.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float v) => _params[name] = v;
         public void SetFloat(string name, float v, float dampTime, float deltaTime) => _params[name] = v;
         public float GetFloat(string name) => _params.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int v) => _params[name] = v;
-        public void SetTrigger(string name) => _params[name] = true;
-        public void ResetTrigger(string name) => _params.Remove(name);
         public void Play(string state) => _params["state"] = state;
-        public static int StringToHash(string name) => Shader.PropertyToID(name);
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -173,10 +164,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static float dpi => 96f;
-        public static Resolution currentResolution => Make(width, height);
         public static Resolution[] resolutions { get; } = { Make(1280, 720), Make(1600, 900), Make(1920, 1080) };
         private static Resolution Make(int w, int h) => new Resolution { width = w, height = h, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
@@ -222,16 +210,12 @@ namespace UnityEngine
         /// <summary>Host side: forget the cache so the next read comes from the file again.</summary>
         public static void Reload() => _values = null;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void SetFloat(string key, float v) => Values[key] = v.ToString("R", CultureInfo.InvariantCulture);
         public static float GetFloat(string key, float defaultValue = 0f) =>
             Values.TryGetValue(key, out var s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
         public static void SetInt(string key, int v) => Values[key] = v.ToString(CultureInfo.InvariantCulture);
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : defaultValue;
-        public static void SetString(string key, string v) => Values[key] = v;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var s) ? s : defaultValue;
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "=" + kv.Value));
     }
 
@@ -239,7 +223,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     /// <summary>Reads the files under Resources/ beside the build (001_UI/Resources copied there), by path without extension.</summary>

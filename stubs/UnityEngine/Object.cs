@@ -19,7 +19,6 @@ namespace UnityEngine
         private string _name = "";
 
         public virtual string name { get => _name; set => _name = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
 
         // A destroyed object compares equal to null, as in the engine.
@@ -41,7 +40,6 @@ namespace UnityEngine
             if (obj is null || obj.destroyed) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -78,7 +78,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         public override Bounds bounds => Box(Vector3.zero, Vector3.one);
     }
 
@@ -87,9 +86,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float slopeLimit { get; set; } = 45f;
-        public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
         public Vector3 velocity { get; private set; }
         /// <summary>Grounded when the last move left the bottom at or below the ground height 0.</summary>
         public bool isGrounded { get; private set; }
@@ -110,7 +106,6 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? (after - before) / Time.deltaTime : Vector3.zero;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime + Vector3.down * 0.1f); return isGrounded; }
     }
 
     public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
@@ -118,17 +113,9 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public Vector3 velocity { get; set; }
-        public Vector3 linearVelocity { get => velocity; set => velocity = value; }
-        public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public RigidbodyConstraints constraints { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Impulse ? f / (mode == ForceMode.Impulse ? mass : 1f) : f * Time.fixedDeltaTime;
     }
 
     public struct RaycastHit
@@ -138,7 +125,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
@@ -212,12 +198,6 @@ namespace UnityEngine
             return count;
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            var buffer = new Collider[256];
-            int n = OverlapSphereNonAlloc(position, radius, buffer, layerMask, q);
-            return buffer.Take(n).ToArray();
-        }
 
         /// <summary>Run by the player loop after each FixedUpdate.</summary>
         internal static void SimulateTriggers()

@@ -46,7 +46,6 @@ namespace UnityEngine
     {
         private readonly ShaderProperties _p = new ShaderProperties();
         internal Dictionary<int, object> Values => _p.Values;
-        public bool isEmpty => _p.Values.Count == 0;
         public void Clear() => _p.Values.Clear();
         public void SetColor(string name, Color v) => _p.SetColor(name, v);
         public void SetColor(int id, Color v) => _p.SetColor(id, v);
@@ -73,7 +72,6 @@ namespace UnityEngine
             renderQueue = source.renderQueue;
         }
         public Color color { get => GetColor("_BaseColor"); set { SetColor("_BaseColor", value); SetColor("_Color", value); } }
-        public Texture mainTexture { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Vector2 mainTextureOffset { get; set; }
         public void SetColor(string name, Color v) => _p.SetColor(name, v);
@@ -95,10 +93,6 @@ namespace UnityEngine
         public bool HasColor(int id) => true;
         public bool HasFloat(int id) => true;
         public void EnableKeyword(string k) => _keywords.Add(k);
-        public void DisableKeyword(string k) => _keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => _keywords.Contains(k);
-        public Vector2 GetTextureOffset(string name) => mainTextureOffset;
-        public void SetTextureOffset(string name, Vector2 offset) => mainTextureOffset = offset;
     }
 
 
@@ -108,7 +102,6 @@ namespace UnityEngine
         private bool _instanced;
         private MaterialPropertyBlock _block;
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Material sharedMaterial { get => _shared.Length > 0 ? _shared[0] : null; set => _shared = new[] { value }; }
         public Material[] sharedMaterials { get => (Material[])_shared.Clone(); set => _shared = (Material[])value.Clone(); }
         /// <summary>First access gives this renderer its own copies, as the engine does.</summary>
@@ -129,7 +122,6 @@ namespace UnityEngine
         public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-        public bool HasPropertyBlock() => _block != null;
         public void SetPropertyBlock(MaterialPropertyBlock block)
         {
             _block = new MaterialPropertyBlock();
@@ -151,16 +143,12 @@ namespace UnityEngine
     {
         public Vector3[] vertices { get; set; } = Array.Empty<Vector3>();
         public int[] triangles { get; set; } = Array.Empty<int>();
-        public Vector3[] normals { get; set; } = Array.Empty<Vector3>();
         public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
         public Bounds bounds { get; set; }
         public void Clear() { vertices = Array.Empty<Vector3>(); triangles = Array.Empty<int>(); }
-        public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
         public void SetTriangles(List<int> t, int submesh) => triangles = t.ToArray();
         public void SetTriangles(int[] t, int submesh) => triangles = t;
-        public void SetUVs(int channel, List<Vector2> uvs) => uv = uvs.ToArray();
         public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
@@ -178,10 +166,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public float innerSpotAngle { get; set; } = 21.8f;
-        public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
         public uint renderingLayerMask { get; set; } = 1;
     }
 
@@ -201,7 +185,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { _keys.AddRange(keys); _keys.Sort((a, b) => a.time.CompareTo(b.time)); }
         public Keyframe[] keys => _keys.ToArray();
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)) { _smooth = true };
         private bool _smooth;
         public float Evaluate(float time)
         {
@@ -227,23 +210,15 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public Gradient colorGradient { get; set; } = new Gradient();
-        public AnimationCurve widthCurve { get; set; }
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
-        public LineTextureMode textureMode { get; set; }
         public void SetPosition(int index, Vector3 p) => _positions[index] = p;
         public Vector3 GetPosition(int index) => _positions[index];
-        public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
     }
 
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
 
@@ -252,7 +227,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
@@ -265,11 +239,8 @@ namespace UnityEngine
         private Color[] _pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
         public void SetPixel(int x, int y, Color c) => _pixels[y * width + x] = c;
         public Color GetPixel(int x, int y) => _pixels[y * width + x];
-        public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
         public void Apply() { }
     }
 
@@ -294,14 +265,8 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         /// <summary>The ray from the camera through a screen pixel (origin bottom left), perspective or orthographic.</summary>
         public Ray ScreenPointToRay(Vector3 pos)
@@ -333,17 +298,10 @@ namespace UnityEngine
             }
             return new Vector3((nx + 1f) * 0.5f * Screen.width, (ny + 1f) * 0.5f * Screen.height, local.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 world)
-        {
-            Vector3 s = WorldToScreenPoint(world);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
     }
 
     public static class RenderSettings
     {
         public static Material skybox { get; set; }
-        public static Color ambientLight { get; set; }
-        public static bool fog { get; set; }
     }
 }
