@@ -19,7 +19,6 @@ namespace UnityEngine.AI
         }
     }
 
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
     public class NavMeshAgent : Behaviour
     {

@@ -16,7 +16,6 @@ namespace UnityEngine
             new AudioClip { name = name, length = (float)lengthSamples / frequency };
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
     public class AudioSource : Behaviour
     {
@@ -82,5 +81,4 @@ namespace UnityEngine
         public static bool pause { get; set; }
     }
 
-    public class AudioLowPassFilter : Behaviour { public float cutoffFrequency { get; set; } = 5000f; }
 }

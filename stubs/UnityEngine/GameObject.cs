@@ -112,7 +112,6 @@ namespace UnityEngine
             Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Component : Object
     {

@@ -120,7 +120,6 @@ namespace UnityEngine
 
     public class ParticleSystemRenderer : Renderer { }
 
-    public class RuntimeAnimatorController : Object { }
 
     /// <summary>Keeps the parameters that the game sets; no animation.</summary>
     public class Animator : Behaviour

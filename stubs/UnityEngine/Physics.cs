@@ -13,7 +13,6 @@ namespace UnityEngine
         [SerializeField] private bool _enabled = true;
         public bool enabled { get => _enabled; set => _enabled = value; }
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public PhysicsMaterial sharedMaterial { get; set; }
         /// <summary>World-space axis-aligned bounds of the shape.</summary>
         public abstract Bounds bounds { get; }
@@ -75,11 +74,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public override Bounds bounds => Box(Vector3.zero, Vector3.one);
-    }
 
     public class CharacterController : Collider
     {
@@ -108,15 +102,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-    }
 
     public struct RaycastHit
     {

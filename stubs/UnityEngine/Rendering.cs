@@ -137,7 +137,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 
     public class Mesh : Object
     {
@@ -158,7 +157,6 @@ namespace UnityEngine
     }
 
     public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
-    public enum LightShadows { None, Hard, Soft }
 
     public class Light : Behaviour
     {
@@ -169,7 +167,6 @@ namespace UnityEngine
         public uint renderingLayerMask { get; set; } = 1;
     }
 
-    public enum LineTextureMode { Stretch, Tile }
     public class Gradient
     {
         public GradientColorKey[] colorKeys { get; private set; } = Array.Empty<GradientColorKey>();
@@ -216,11 +213,6 @@ namespace UnityEngine
         public Vector3 GetPosition(int index) => _positions[index];
     }
 
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public void Clear() { }
-    }
 
     public class Texture : Object
     {
@@ -230,7 +222,6 @@ namespace UnityEngine
     }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
     /// <summary>Blank placeholder art: a texture of the given size with its pixels in memory.</summary>
@@ -244,7 +235,6 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    public class RenderTexture : Texture { }
 
     public class Sprite : Object
     {
@@ -255,7 +245,6 @@ namespace UnityEngine
 
     public class Font : Object { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
