@@ -20,7 +20,7 @@ namespace UnityEngine
     }
 
     /// <summary>Named shader properties, shared by Material and MaterialPropertyBlock.</summary>
-    public class ShaderProperties
+    public class ShaderProperties : Object
     {
         internal readonly Dictionary<int, object> Values = new Dictionary<int, object>();
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
@@ -31,68 +31,24 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => Values[id] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int id) => Values.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetVector(string name, Vector4 value) => Values[Shader.PropertyToID(name)] = value;
-        public void SetVector(int id, Vector4 value) => Values[id] = value;
-        public void SetTexture(string name, Texture value) => Values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int id, Texture value) => Values[id] = value;
-        public void SetInt(int id, int value) => Values[id] = (float)value;
-        public bool HasProperty(string name) => true;
-        public bool HasProperty(int id) => true;
-        public bool HasColor(int id) => true;
-        public bool HasFloat(int id) => true;
     }
 
-    public class MaterialPropertyBlock
+    public class MaterialPropertyBlock : ShaderProperties
     {
-        private readonly ShaderProperties _p = new ShaderProperties();
-        internal Dictionary<int, object> Values => _p.Values;
-        public void Clear() => _p.Values.Clear();
-        public void SetColor(string name, Color v) => _p.SetColor(name, v);
-        public void SetColor(int id, Color v) => _p.SetColor(id, v);
-        public Color GetColor(int id) => _p.GetColor(id);
-        public Color GetColor(string name) => _p.GetColor(name);
-        public void SetFloat(string name, float v) => _p.SetFloat(name, v);
-        public void SetFloat(int id, float v) => _p.SetFloat(id, v);
-        public float GetFloat(int id) => _p.GetFloat(id);
-        public void SetVector(int id, Vector4 v) => _p.SetVector(id, v);
-        public void SetTexture(int id, Texture v) => _p.SetTexture(id, v);
+        public void Clear() => Values.Clear();
     }
 
-    public class Material : Object
+    public class Material : ShaderProperties
     {
-        private readonly ShaderProperties _p = new ShaderProperties();
-        private readonly HashSet<string> _keywords = new HashSet<string>();
         public Shader shader { get; set; }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             shader = source.shader;
             name = source.name;
-            foreach (var kv in source._p.Values) _p.Values[kv.Key] = kv.Value;
-            renderQueue = source.renderQueue;
+            foreach (var kv in source.Values) Values[kv.Key] = kv.Value;
         }
         public Color color { get => GetColor("_BaseColor"); set { SetColor("_BaseColor", value); SetColor("_Color", value); } }
-        public int renderQueue { get; set; } = 2000;
-        public Vector2 mainTextureOffset { get; set; }
-        public void SetColor(string name, Color v) => _p.SetColor(name, v);
-        public void SetColor(int id, Color v) => _p.SetColor(id, v);
-        public Color GetColor(string name) => _p.GetColor(name);
-        public Color GetColor(int id) => _p.GetColor(id);
-        public void SetFloat(string name, float v) => _p.SetFloat(name, v);
-        public void SetFloat(int id, float v) => _p.SetFloat(id, v);
-        public float GetFloat(string name) => _p.GetFloat(name);
-        public float GetFloat(int id) => _p.GetFloat(id);
-        public void SetVector(string name, Vector4 v) => _p.SetVector(name, v);
-        public void SetVector(int id, Vector4 v) => _p.SetVector(id, v);
-        public void SetTexture(string name, Texture v) => _p.SetTexture(name, v);
-        public void SetTexture(int id, Texture v) => _p.SetTexture(id, v);
-        public void SetInt(string name, int v) => _p.SetFloat(name, v);
-        public void SetInt(int id, int v) => _p.SetInt(id, v);
-        public bool HasProperty(string name) => true;
-        public bool HasProperty(int id) => true;
-        public bool HasColor(int id) => true;
-        public bool HasFloat(int id) => true;
-        public void EnableKeyword(string k) => _keywords.Add(k);
     }
 
 
