@@ -142,7 +142,6 @@ namespace UnityEngine.InputSystem
         /// <summary>The current value (default while disabled). Button values are floats; the WASD composite gives Vector2.</summary>
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(_enabled ? _value : null, this);
 
-        public object ReadValueAsObject() => _enabled ? _value : null;
 
         // ---- display ----
 
@@ -348,7 +347,6 @@ namespace UnityEngine.InputSystem
             public bool performed => phase == InputActionPhase.Performed;
             public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(_value, action);
-            public object ReadValueAsObject() => _value;
             public override string ToString() => $"{{ action={action} phase={phase} value={_value} }}";
         }
     }

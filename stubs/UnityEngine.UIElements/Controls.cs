@@ -234,7 +234,6 @@ namespace UnityEngine.UIElements
         public Texture image { get; set; }
         public Sprite sprite { get; set; }
         public ScaleMode scaleMode { get; set; } = ScaleMode.ScaleToFit;
-        public Rect uv { get; set; } = new Rect(0, 0, 1, 1);
 
         /// <summary>With auto height, the picture keeps its proportions at the resolved width.</summary>
         internal override float ContentHeight()

@@ -69,7 +69,6 @@ namespace UnityEngine.UIElements
 
         public int childCount => contentContainer == this ? _children.Count : contentContainer.childCount;
         public VisualElement this[int key] => contentContainer == this ? _children[key] : contentContainer[key];
-        public VisualElement ElementAt(int index) => this[index];
         public int IndexOf(VisualElement element) => contentContainer == this ? _children.IndexOf(element) : contentContainer.IndexOf(element);
         public IEnumerable<VisualElement> Children() => contentContainer == this ? _children.ToArray() : contentContainer.Children();
 
@@ -93,7 +92,6 @@ namespace UnityEngine.UIElements
             public VisualElement parent => _owner.parent;
             public int childCount => _owner._children.Count;
             public VisualElement this[int key] => _owner._children[key];
-            public VisualElement ElementAt(int index) => _owner._children[index];
             public int IndexOf(VisualElement element) => _owner._children.IndexOf(element);
             public IEnumerable<VisualElement> Children() => _owner._children.ToArray();
 
@@ -214,11 +212,6 @@ namespace UnityEngine.UIElements
             Panel.lastFocused = _panel;
         }
 
-        public override void Blur()
-        {
-            if (_panel != null && _panel.focusController.focusedElement == this)
-                _panel.focusController.focusedElement = null;
-        }
 
         // ---- layout (no layout engine: sizes come from style, percentages of the parent, or content) ----
         /// <summary>Position from style left/top (pixels) and size from style width/height, relative to the parent.</summary>
@@ -327,7 +320,6 @@ namespace UnityEngine.UIElements
         public abstract bool canGrabFocus { get; }
         public abstract FocusController focusController { get; }
         public abstract void Focus();
-        public abstract void Blur();
     }
 
     /// <summary>Base for anything that receives events.</summary>

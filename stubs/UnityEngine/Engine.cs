@@ -83,7 +83,6 @@ namespace UnityEngine
             ForEachBehaviour("Update");
             foreach (var agent in SceneObjects().SelectMany(g => g.components.OfType<AI.NavMeshAgent>()).ToList())
                 if (agent.isActiveAndEnabled) agent.Step();
-            RunInvokes();
             foreach (var mb in Behaviours().ToList())
                 foreach (var co in mb.coroutines.ToList())
                     if (!co.Done && mb.gameObject.activeInHierarchy && Ready(co)) StepCoroutine(co);
@@ -198,21 +197,6 @@ namespace UnityEngine
         {
             foreach (var mb in Behaviours())
                 if (mb.started && mb.isActiveAndEnabled) Call(mb, message);
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (var mb in Behaviours())
-            {
-                if (mb.invokes.Count == 0 || !mb.isActiveAndEnabled) continue;
-                foreach (var inv in mb.invokes.ToList())
-                {
-                    if (inv.at > Time.time || !mb.invokes.Contains(inv)) continue;
-                    mb.invokes.Remove(inv);
-                    if (inv.repeat >= 0) mb.invokes.Add((inv.method, Time.time + inv.repeat, inv.repeat));
-                    Call(mb, inv.method);
-                }
-            }
         }
 
         internal static void SendMessage(GameObject go, string method, object arg)
@@ -416,10 +400,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Application.Emit(LogType.Exception, e.ToString());
         public static void LogException(Exception e, Object context) => LogException(e);
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration = 0f) { }
-        public static void DrawRay(Vector3 a, Vector3 d) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c, float duration = 0f) { }
     }
 
     public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, WebGLPlayer }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): GameObject, Component, Behaviour and MonoBehaviour with the engine's lifecycle, coroutines and Invoke.
+// Stand-in for the Unity engine (UnityEngine): GameObject, Component, Behaviour and MonoBehaviour with the engine's lifecycle and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -155,7 +155,6 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<(string method, float at, float repeat)> invokes = new List<(string, float, float)>();
 
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -184,9 +183,6 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        public void Invoke(string methodName, float time) => invokes.Add((methodName, Time.time + time, -1f));
-        public void CancelInvoke() => invokes.Clear();
-        public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
 
     }
 }

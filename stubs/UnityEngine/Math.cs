@@ -355,7 +355,6 @@ namespace UnityEngine
         public static Color green => new Color(0, 1, 0);
         public static Color blue => new Color(0, 0, 1);
         public static Color cyan => new Color(0, 1, 1);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color clear => new Color(0, 0, 0, 0);
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -469,7 +468,6 @@ namespace UnityEngine
             enter = ndot / vdot;
             return enter > 0f;
         }
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
     }
 
     public struct LayerMask
@@ -485,6 +483,5 @@ namespace UnityEngine
         }
         /// <summary>Host side: names a user layer, as the project's tag and layer settings would.</summary>
         public static void SetLayerName(int layer, string name) => Names[layer] = name;
-        public static int NameToLayer(string name) => Array.IndexOf(Names, name);
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
             }
         }
         public static Shader Find(string name) => new Shader { name = name };
-        public static void EnableKeyword(string keyword) { }
     }
 
     /// <summary>Named shader properties, shared by Material and MaterialPropertyBlock.</summary>
@@ -98,18 +97,14 @@ namespace UnityEngine
     {
         public Vector3[] vertices { get; set; } = Array.Empty<Vector3>();
         public int[] triangles { get; set; } = Array.Empty<int>();
-        public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
         public Bounds bounds { get; set; }
         public void Clear() { vertices = Array.Empty<Vector3>(); triangles = Array.Empty<int>(); }
-        public void SetTriangles(List<int> t, int submesh) => triangles = t.ToArray();
-        public void SetTriangles(int[] t, int submesh) => triangles = t;
         public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }

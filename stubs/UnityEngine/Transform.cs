@@ -19,12 +19,6 @@ namespace UnityEngine
         public int childCount => _children.Count;
         public IEnumerator GetEnumerator() => new List<Transform>(_children).GetEnumerator();
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
-        }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
