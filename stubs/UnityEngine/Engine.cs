@@ -29,11 +29,7 @@ namespace UnityEngine
         public static void RegisterScene(Action builder) => SceneBuilders.Add(builder);
 
         /// <summary>A prefab asset: an object outside the scene whose components never run until instantiated.</summary>
-        public static GameObject CreatePrefab(string name)
-        {
-            var go = new GameObject(name) { isAsset = true };
-            return go;
-        }
+        public static GameObject CreatePrefab(string name) => new GameObject(name) { isAsset = true };
 
         /// <summary>Clears every object, the scenes and the clock: a fresh player for the next start.</summary>
         public static void Reset()

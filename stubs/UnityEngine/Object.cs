@@ -77,7 +77,7 @@ namespace UnityEngine
             if (position.HasValue) t.position = position.Value;
             if (rotation.HasValue) t.rotation = rotation.Value;
             else if (parent == null || worldPositionStays) t.rotation = sourceGo.transform.rotation;
-            if (parent == null) { t.localPosition = position ?? sourceGo.transform.position; t.localScale = sourceGo.transform.localScale; }
+            if (parent == null && !position.HasValue) t.position = sourceGo.transform.position;
 
             Engine.Register(clone, true);
             return original is Component c ? (Object)map[c] : clone;
@@ -158,9 +158,9 @@ namespace UnityEngine
             }
             Type type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || !type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace == "UnityEngine") return value;
-            if (value is Delegate) return null;
-            object clone = type.IsValueType ? value : Activator.CreateInstance(type, true);
             if (type.IsValueType) return value;
+            if (value is Delegate) return null;
+            object clone = Activator.CreateInstance(type, true);
             CopySerializedFields(value, clone, map);
             return clone;
         }
