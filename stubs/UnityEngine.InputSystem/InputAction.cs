@@ -6,7 +6,7 @@ using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
@@ -29,7 +29,7 @@ namespace UnityEngine.InputSystem
     /// An action. While enabled, every InputSystem.Update() reads its bound controls:
     /// a Button raises started and performed when it goes down and canceled when it goes up;
     /// a Value raises started and performed when its value leaves zero, performed whenever it changes
-    /// while non-zero and canceled when it returns to zero; a PassThrough raises performed on every change.
+    /// while non-zero and canceled when it returns to zero.
     /// Disabling an action in progress raises canceled.
     /// </summary>
     public class InputAction
@@ -228,12 +228,6 @@ namespace UnityEngine.InputSystem
                         Raise(canceled, nameof(canceled), value);
                         if (_enabled) _phase = InputActionPhase.Waiting;
                     }
-                    break;
-
-                case InputActionType.PassThrough:
-                    if (Equals(previous, value) && previous != null) return;
-                    _phase = InputActionPhase.Performed;
-                    Raise(performed, nameof(performed), value);
                     break;
             }
         }

@@ -11,17 +11,12 @@ namespace UnityEngine.InputSystem
 
         public bool enabled => _maps.Any(m => m.enabled);
 
-        /// <summary>The map with this name (case-insensitive), or null (or an exception when asked to throw).</summary>
-        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
-        {
-            var map = _maps.FirstOrDefault(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
-            if (map == null && throwIfNotFound)
-                throw new ArgumentException($"Cannot find action map '{nameOrId}' in '{name}'", nameof(nameOrId));
-            return map;
-        }
+        /// <summary>The map with this name (case-insensitive), or null.</summary>
+        public InputActionMap FindActionMap(string nameOrId) =>
+            _maps.FirstOrDefault(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>"Map/Action" looks in that map; a bare action name looks in every map, in order.</summary>
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
+        public InputAction FindAction(string actionNameOrId)
         {
             InputAction action = null;
             if (actionNameOrId != null)
@@ -32,13 +27,8 @@ namespace UnityEngine.InputSystem
                 else
                     action = _maps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(a => a != null);
             }
-            if (action == null && throwIfNotFound)
-                throw new ArgumentException($"No action '{actionNameOrId}' in '{name}'", nameof(actionNameOrId));
             return action;
         }
-
-        public InputAction this[string actionNameOrId] =>
-            FindAction(actionNameOrId) ?? throw new KeyNotFoundException($"Cannot find action '{actionNameOrId}' in '{name}'");
 
         public void Enable() { foreach (var m in _maps) m.Enable(); }
         public void Disable() { foreach (var m in _maps) m.Disable(); }

@@ -17,17 +17,9 @@ namespace UnityEngine.InputSystem
         /// <summary>True while any action of the map is enabled.</summary>
         public bool enabled => _actions.Any(a => a.enabled);
 
-        /// <summary>The action with this name (case-insensitive), or null (or an exception when asked to throw).</summary>
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            var action = _actions.FirstOrDefault(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
-            if (action == null && throwIfNotFound)
-                throw new ArgumentException($"No action '{actionNameOrId}' in map '{name}'", nameof(actionNameOrId));
-            return action;
-        }
-
-        public InputAction this[string actionNameOrId] =>
-            FindAction(actionNameOrId) ?? throw new KeyNotFoundException($"Cannot find action '{actionNameOrId}' in map '{name}'");
+        /// <summary>The action with this name (case-insensitive), or null.</summary>
+        public InputAction FindAction(string actionNameOrId) =>
+            _actions.FirstOrDefault(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase));
 
         public void Enable() { foreach (var a in _actions) a.Enable(); }
         public void Disable() { foreach (var a in _actions) a.Disable(); }
