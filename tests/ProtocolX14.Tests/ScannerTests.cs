@@ -133,13 +133,16 @@ namespace ProtocolX14.Tests
             var health = GameScene.Player.GetComponent<Health>();
             var camera = GameObject.Find("Main Camera").transform;
 
-            // Bullet time: half speed for 2 s of real time under a blue tint, then its cooldown.
+            // Bullet time: half speed for 2 s of real time under a blue tint, then its cooldown; the SP bar shows readiness.
+            Assert.Equal(100f, Bar(game.Show(), "SP"));
             game.Do("tap space", "wait 0.5");
             Assert.Equal(0.5f, Time.timeScale);
             Assert.True(Tint().b > 0.6f && Tint().r < 0.1f);
             game.Do("wait 1.6");
             Assert.Equal(1f, Time.timeScale);
-            Assert.True(Bar(game.Show(), "SP") > 80f);
+            Assert.True(Bar(game.Show(), "SP") < 10f);
+            game.Do("wait 3");
+            Assert.Equal(100f, Bar(game.Show(), "SP"));
 
             // Fortify, held: half speed, +50% damage on the cannon, 30% toughness, camera pulled out.
             Gain(game, "ShootingEnemy");

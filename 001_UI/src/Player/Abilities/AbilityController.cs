@@ -14,9 +14,9 @@ namespace Player.Abilities
         /// <summary>Seconds until the ability can be used again; 0 when ready.</summary>
         public float CooldownRemaining => Mathf.Max(0f, _cooldownExpireTime - Time.time);
 
-        /// <summary>0 = just used (empty ring), 1 = ready (full ring).</summary>
+        /// <summary>The part of the cooldown still to run: 1 = just used, 0 = ready.</summary>
         public float CooldownFraction => _cooldownDuration > 0f
-            ? Mathf.Clamp01(1f - CooldownRemaining / _cooldownDuration)
+            ? Mathf.Clamp01(CooldownRemaining / _cooldownDuration)
             : 0f;
 
         protected void StartCooldown(float totalDuration)
