@@ -82,6 +82,12 @@ namespace ProtocolX14.Example
                     if (!UIToolkitHost.Click(arg)) _out.WriteLine($"no visible button '{arg}'");
                     Frames(1);
                     break;
+                case "set":
+                    int eq = arg.IndexOf('=');
+                    string problem = eq < 0 ? "usage: set LABEL = VALUE" : UIToolkitHost.Set(arg[..eq], arg[(eq + 1)..].Trim());
+                    if (problem != null) _out.WriteLine(problem);
+                    Frames(1);
+                    break;
                 case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "show": _out.Write(Show()); break;
                 case "quit": return false;

@@ -122,6 +122,38 @@ namespace UnityEngine.UIElements
             return false;
         }
 
+        /// <summary>
+        /// Sets the visible Slider (a number) or DropdownField (one of its choices) in the same row as the visible Label
+        /// that reads label, trimmed and ignoring case, so its ChangeEvent goes out as a drag or a pick would. Null when
+        /// set, else the one line that says what was wrong, with nothing changed.
+        /// </summary>
+        public static string Set(string label, string value)
+        {
+            string want = label.Trim();
+            foreach (var r in Roots.Reverse())
+                foreach (var l in r.Query<Label>().ToList())
+                {
+                    if (l.parent == null || !Same(l.text, want) || !IsShown(l)) continue;
+                    foreach (var field in l.parent.Children().Where(IsShown))
+                    {
+                        if (field is Slider slider)
+                        {
+                            if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number)) return $"'{value}' is not a number";
+                            slider.value = number;
+                            return null;
+                        }
+                        if (field is DropdownField dropdown)
+                        {
+                            string choice = dropdown.choices.FirstOrDefault(c => Same(c, value));
+                            if (choice == null) return $"'{value}' is not one of {want}'s choices: {string.Join(", ", dropdown.choices)}";
+                            dropdown.value = choice;
+                            return null;
+                        }
+                    }
+                }
+            return $"no visible field '{want}'";
+        }
+
         /// <summary>The button Click would press, or null.</summary>
         public static Button FindButton(VisualElement root, string text)
         {

@@ -86,9 +86,7 @@ namespace ProtocolX14.Tests
             Assert.Equal(new[] { 0.8f, 1f, 0.3f, 0.5f }, sliders.Select(s => s.value));
             Assert.Equal(new[] { "1920x1080", "Borderless", "High", "Every V-Blank" }, drops.Select(d => d.value));
 
-            sliders[0].value = 0.5f;
-            sliders[2].value = 0.6f;
-            foreach (var (drop, value) in drops.Zip(new[] { "1280x720", "Windowed", "Low", "Off" })) drop.value = value;
+            game.Do("set Master Volume = 0.5", "set Music Volume = 0.6", "set Resolution = 1280x720", "set Fullscreen = Windowed", "set Quality = Low", "set VSync = Off");
             game.Do("click APPLY");
             Assert.Contains("\"Settings applied\"", game.Show());
             Assert.Equal((1280, 720, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
