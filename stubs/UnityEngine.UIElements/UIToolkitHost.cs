@@ -130,28 +130,24 @@ namespace UnityEngine.UIElements
         public static string Set(string label, string value)
         {
             string want = label.Trim();
-            foreach (var r in Roots.Reverse())
-                foreach (var l in r.Query<Label>().ToList())
-                {
-                    if (l.parent == null || !Same(l.text, want) || !IsShown(l)) continue;
-                    foreach (var field in l.parent.Children().Where(IsShown))
-                    {
-                        if (field is Slider slider)
-                        {
-                            if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number)) return $"'{value}' is not a number";
-                            slider.value = number;
-                            return null;
-                        }
-                        if (field is DropdownField dropdown)
-                        {
-                            string choice = dropdown.choices.FirstOrDefault(c => Same(c, value));
-                            if (choice == null) return $"'{value}' is not one of {want}'s choices: {string.Join(", ", dropdown.choices)}";
-                            dropdown.value = choice;
-                            return null;
-                        }
-                    }
-                }
-            return $"no visible field '{want}'";
+            var field = Roots.Reverse().SelectMany(r => r.Query<Label>().ToList())
+                .Where(l => l.parent != null && Same(l.text, want) && IsShown(l))
+                .SelectMany(l => l.parent.Children().Where(IsShown))
+                .FirstOrDefault(f => f is Slider || f is DropdownField);
+            switch (field)
+            {
+                case Slider slider:
+                    if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number)) return $"'{value}' is not a number";
+                    slider.value = number;
+                    return null;
+                case DropdownField dropdown:
+                    string choice = dropdown.choices.FirstOrDefault(c => Same(c, value));
+                    if (choice == null) return $"'{value}' is not one of {want}'s choices: {string.Join(", ", dropdown.choices)}";
+                    dropdown.value = choice;
+                    return null;
+                default:
+                    return $"no visible field '{want}'";
+            }
         }
 
         /// <summary>The button Click would press, or null.</summary>
