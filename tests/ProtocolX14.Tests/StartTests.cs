@@ -98,6 +98,7 @@ namespace ProtocolX14.Tests
             new Game(keepPrefs: true).Do("wait 5", "click SETTINGS");
             Assert.Equal(new[] { 0.5f, 1f, 0.6f, 0.5f }, Host.UiRoot().Query<Slider>().ToList().Select(s => s.value));
             Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Equal("Off", Host.UiRoot().Query<DropdownField>().ToList().Last().value);
         }
 
         [Fact]

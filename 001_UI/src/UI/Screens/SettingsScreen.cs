@@ -94,6 +94,10 @@ namespace UI.Screens
             // Assumes the current quality level indexes into QualitySettings.names.
             _quality.value = QualitySettings.names[QualitySettings.GetQualityLevel()];
 
+            // Re-reads the sliders already seeded in CreateSlider and restores the stored vsync
+            // count before the user sees the screen, so the VSync dropdown below shows it.
+            LoadSettings();
+
             _vsync = CreateDropdown(scroll, "VSync", new List<string> { "Off", "Every V-Blank", "Every Second V-Blank" });
             // vSyncCount values above 2 are shown as Off.
             _vsync.value = QualitySettings.vSyncCount switch
@@ -117,10 +121,6 @@ namespace UI.Screens
 
             panel.Add(buttons);
             Add(panel);
-
-            // Re-reads the sliders already seeded in CreateSlider and restores the stored vsync
-            // count before the user sees the screen.
-            LoadSettings();
         }
 
         private static void AddSectionLabel(VisualElement parent, string text)
