@@ -44,9 +44,9 @@ public partial class AgentRetreatsAction : Action
     // OnUpdate is called each time the node is ticked until it returns Succeed or Failed.
     protected override Status OnUpdate()
     {
-        // remainingDistance can still read 0 while the path is pending, so this can succeed on the
-        // first update before the agent moves.
-        if (_navAgent.remainingDistance <= _navAgent.stoppingDistance)
+        // remainingDistance can still read 0 while the path is pending, so a pending path does not
+        // count as arrival.
+        if (!_navAgent.pathPending && _navAgent.remainingDistance <= _navAgent.stoppingDistance)
         {
             return Status.Success;
         }

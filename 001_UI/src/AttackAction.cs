@@ -34,9 +34,8 @@ public partial class AttackAction : Action
     // OnStart is called when the node is entered. The node has begun execution.
     protected override Status OnStart()
     {
-        // This tests the port, not its value; a bound port with an empty GameObject fails on the
-        // next line.
-        if (Ability == null)
+        // Both the port and its value are tested, so a bound port with no GameObject fails here.
+        if (Ability == null || Ability.Value == null)
         {
             return Status.Failure;
         }

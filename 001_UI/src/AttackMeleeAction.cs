@@ -82,6 +82,8 @@ public partial class AttackMeleeAction : Action
     // OnEnd is called when the node exits.
     protected override void OnEnd()
     {
+        // OnStart failed before an agent was cached, so there is nothing to restore.
+        if (_navAgent == null) return;
         _navAgent.acceleration = _oldAcceleration;
         _navAgent.speed = _oldMaxSpeed;
         // Restores to 50, not to the value the agent had before the dash.
@@ -90,8 +92,8 @@ public partial class AttackMeleeAction : Action
 
     private bool ValidateDestination(NavMeshAgent navMeshAgent)
     {
-        // True both on arrival and when remainingDistance is 0 because the path is still pending.
-        bool isReachedDestinationOrInvalid = navMeshAgent.remainingDistance <= navMeshAgent.stoppingDistance;
+        // A pending path still reads a remainingDistance of 0, so it does not count as arrival.
+        bool isReachedDestinationOrInvalid = !navMeshAgent.pathPending && navMeshAgent.remainingDistance <= navMeshAgent.stoppingDistance;
         return isReachedDestinationOrInvalid;
     }
     

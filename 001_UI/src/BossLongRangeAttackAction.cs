@@ -71,8 +71,8 @@ public partial class BossLongRangeAttackAction : Action
     protected override void OnEnd()
     {
         // Also runs after the disable branch in OnStart, so the spawner is always left off when
-        // the node exits.
-        _bulletSpawner.enabled = false;
+        // the node exits; a failed OnStart may have cached none.
+        if (_bulletSpawner != null) _bulletSpawner.enabled = false;
         Debug.Log("end");
     }
 

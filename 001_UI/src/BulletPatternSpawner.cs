@@ -22,7 +22,7 @@ public class BulletPatternSpawner : MonoBehaviour
     {
         GameObject pivot = new GameObject("RotaterPivot");
         pivot.transform.SetParent(transform);
-        pivot.transform.localPosition = transform.localPosition;
+        pivot.transform.localPosition = Vector3.zero;
         rotater = pivot.transform;
 
         // This must run after the pivot exists, because the points are parented to it.

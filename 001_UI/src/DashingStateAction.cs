@@ -16,6 +16,7 @@ public partial class DashingStateAction : Action
     private NavMeshAgent _navAgent;
 
     private float _oldAcceleration;
+    private float _oldSpeed;
 
     /// <summary>
     /// Raised for the dash and restored from _oldAcceleration on exit.
@@ -37,7 +38,8 @@ public partial class DashingStateAction : Action
         
         _oldAcceleration = _navAgent.acceleration;
         _navAgent.acceleration = MaxAccelearation;
-        // Speed is not saved and is left at the dash value after the node ends.
+        // Speed is saved and restored when the node ends.
+        _oldSpeed = _navAgent.speed;
         _navAgent.speed = Speed.Value;
 
         // Picks left or right with equal chance.
@@ -63,7 +65,10 @@ public partial class DashingStateAction : Action
     // OnEnd is called when the node exits.
     protected override void OnEnd()
     {
+        // OnStart failed before an agent was cached, so there is nothing to restore.
+        if (_navAgent == null) return;
         _navAgent.acceleration = _oldAcceleration;
+        _navAgent.speed = _oldSpeed;
         _navAgent.updateRotation = true;
     }
 

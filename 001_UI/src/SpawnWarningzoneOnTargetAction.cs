@@ -4,10 +4,11 @@ using Unity.Properties;
 using UnityEngine;
 using Unity.Behavior.GraphFramework;
 using Factory;
+using Object = UnityEngine.Object;
 using Action = Unity.Behavior.Action;
 
 [Serializable, GeneratePropertyBag]
-[NodeDescription(name: "Spawn warningzone on target", story: "Spawns warning [DangerZone] on [Player]", category: "Action", id: "deb5775400cd4ffb9a3b7d424198eea9")]
+[NodeDescription(name: "Spawn warningzone on target", story: "Spawns warning [DangerZone] on [Player]", category: "Action", id: "4b0e3f6a9c2d41e7b85f1a6d3c9e7b20")]
 public partial class SpawnWarningzoneOnTargetAction : Action
 {
     [SerializeReference] public BlackboardVariable<GameObject> DangerZone;
@@ -25,16 +26,15 @@ public partial class SpawnWarningzoneOnTargetAction : Action
         }
         
         var scale = new Vector3(20, 20, 20);
-        // The instance replaces the blackboard reference it was cloned from, so the next run
-        // clones the earlier instance rather than the original asset.
-        DangerZone.Value = GenericRuntimeFactory.Create(DangerZone.Value, Player.Value.transform.position, Quaternion.identity, scale);
+        // Kept apart from the blackboard reference, so every run clones the original asset.
+        _harmZone = GenericRuntimeFactory.Create(DangerZone.Value, Player.Value.transform.position, Quaternion.identity, scale);
         
         return Status.Running;
     }
 
     protected override Status OnUpdate()
     {
-        // The wait is a fixed 5 seconds, and the spawned zone is never destroyed here.
+        // The wait is a fixed 5 seconds; the spawned zone is destroyed when the node ends.
         if (_timer >= _harmZoneDuration)
         {
             return Status.Success;
@@ -47,5 +47,6 @@ public partial class SpawnWarningzoneOnTargetAction : Action
     protected override void OnEnd()
     {
         _timer = 0;
+        Object.Destroy(_harmZone);
     }
 }

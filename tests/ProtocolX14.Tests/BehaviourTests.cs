@@ -117,7 +117,9 @@ namespace ProtocolX14.Tests
             Assert.True(spawner.enabled);
             float start = Time.time;
             game.Host.Frames(60);
-            Assert.InRange(Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None).Count(p => p.name == "Enemy Projectile(Clone)"), 8, 12);
+            var rounds = Object.FindObjectsByType<BaseProjectile>(FindObjectsSortMode.None).Where(p => p.name == "Enemy Projectile(Clone)").ToList();
+            Assert.InRange(rounds.Count, 8, 12);
+            Assert.All(rounds, p => Assert.Equal(spawner.transform.position.y, p.transform.position.y, 2));
 
             Until<SpawnWarningZoneOnPlayerAction>(game, boss);
             Assert.InRange(Time.time - start, 2.9f, 3.2f);
@@ -184,7 +186,8 @@ namespace ProtocolX14.Tests
             player.position = boss.transform.position + new Vector3(-2, 0, -16);
             boss.GetComponent<Health>().TakeDamage(boss.GetComponent<Health>().MaxHealth * 0.6f);
             game.Do("wait 1.2");
-            foreach (var foe in Object.FindObjectsByType<Foe>(FindObjectsSortMode.None).Where(f => f.name != "Boss")) foe.GetComponent<Health>().TakeDamage(1000f);
+            void KillTheOthers() { foreach (var foe in Object.FindObjectsByType<Foe>(FindObjectsSortMode.None).Where(f => f.name != "Boss")) foe.GetComponent<Health>().TakeDamage(1000f); }
+            KillTheOthers();
             GameScene.Player.GetComponent<Health>().FillHealthToMax();
             boss.GetComponent<Foe>().EnterCombat();
             Until<SpawnWarningZoneOnPlayerAction>(game, boss);
@@ -195,6 +198,11 @@ namespace ProtocolX14.Tests
             Assert.Contains("Boss Roar", game.Show());
             Assert.InRange(boss.GetComponents<AudioSource>().Single(s => s.clip.name == "Boss Roar").pitch, 0.95f, 1.05f);
             Assert.True(boss.transform.Find("Hazard").gameObject.activeSelf);
+            KillTheOthers();
+            Until<DespawnDangerZoneAction>(game, boss);
+            Assert.Null(GameObject.Find("WarningZone(Clone)"));
+            Assert.True(boss.BlackboardReference.GetVariableValue("WarningZone", out GameObject warning));
+            Assert.Equal("WarningZone", warning.name);
         }
 
         [Fact]
