@@ -60,7 +60,13 @@ namespace ProtocolX14.Tests
         [Fact]
         public void WaveRoom_SpawnsAndCountsItsWavesThenShowsRoomCleared()
         {
-            var game = Game.Playing().Do("press w", "press d", "wait 5", "release w", "release d");
+            var game = Game.Playing();
+            // Not repeatable, with a second encounter of one robot after the first.
+            var area = Object.FindFirstObjectByType<WaveArea>();
+            typeof(WaveArea).GetField("isRepeatable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(area, false);
+            var encounters = (List<EnemyEncounter>)typeof(WaveArea).GetField("encountersEnemyPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(area);
+            encounters.Add(new EnemyEncounter { waves = { encounters[0].waves[1] } });
+            game.Do("press w", "press d", "wait 5", "release w", "release d");
             Assert.Equal(CombatMode.Wave, CombatState.CurrentMode);
             Assert.Equal(Locked, Indicator("WaveDoor"));
             Assert.Empty(Enemies("DashingEnemy"));
@@ -75,6 +81,14 @@ namespace ProtocolX14.Tests
             Assert.Contains("\"ROOM CLEARED\"", game.Do("wait 0.1").Show());
             Assert.False(CombatState.InCombat);
             Assert.Equal(Unlocked, Indicator("WaveDoor"));
+
+            Teleport(game, 10, 0);
+            Teleport(game, 30, 0);
+            Assert.Contains("\"1/1\"", game.Do("wait 1.2").Show());
+            Kill(Enemies("RobotEnemy").Single());
+            Teleport(game, 10, 0);
+            Teleport(game, 30, 0);
+            Assert.False(CombatState.InCombat);
         }
 
         [Fact]
@@ -92,14 +106,14 @@ namespace ProtocolX14.Tests
             game.Do("wait 1.2");
             Assert.Equal(2, Enemies("ShootingEnemy", 20f).Length);
 
+            // The wave cleared, the player leaves and comes back within the wave delay: one wave follows.
+            foreach (var e in Enemies("MeleeEnemy", 20f).Concat(Enemies("ShootingEnemy", 20f))) Kill(e);
             game.Do("press s", "wait 2", "release s");
             Assert.False(BossWaveArea.IsBossCombatActive);
             Assert.DoesNotContain("BOSS", game.Show());
             game.Do("press w", "wait 2", "release w");
             Assert.True(BossWaveArea.IsBossCombatActive);
-
-            foreach (var e in Enemies("MeleeEnemy", 20f).Concat(Enemies("ShootingEnemy", 20f))) Kill(e);
-            game.Do("wait 6.2");
+            game.Do("wait 2.2");
             Assert.Equal(2, Enemies("ShootingEnemy", 20f).Length);
             Kill(boss);
             game.Host.Frames(1);

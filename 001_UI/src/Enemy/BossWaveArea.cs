@@ -59,9 +59,9 @@ namespace Enemy
                 IsBossCombatActive = true;
             }
             LockAffectedDoors();
-            // A new wave spawns only if nothing is alive or pending; otherwise survivors from an
-            // earlier entry are reactivated.
-            if (activeEnemies.Count == 0 && _pendingSpawns == 0)
+            // A new wave spawns only if nothing is alive, pending or scheduled; otherwise survivors
+            // from an earlier entry are reactivated.
+            if (activeEnemies.Count == 0 && _pendingSpawns == 0 && _scheduleCoroutine == null)
             {
                 SpawnNextWave();
             }
@@ -92,6 +92,7 @@ namespace Enemy
             if (_scheduleCoroutine != null)
             {
                 StopCoroutine(_scheduleCoroutine);
+                _scheduleCoroutine = null;
             }
             SpawnNextWave();
         }
@@ -162,6 +163,7 @@ namespace Enemy
         private IEnumerator ScheduleNextWave()
         {
             yield return new WaitForSeconds(waveDelay);
+            _scheduleCoroutine = null;
             SpawnNextWave();
         }
 

@@ -99,8 +99,8 @@ namespace Enemy
             }
             else
             {
-                // Encounter complete!
-                _completed = true;
+                // Encounter complete! Only the last one completes the area, so re-entry runs the next.
+                _completed = currentEncounterIndex == encountersEnemyPrefabs.Count - 1;
                 ExitCombatState();
                 OnRoomClearedStatic?.Invoke();
                     
