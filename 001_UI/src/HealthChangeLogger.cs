@@ -13,9 +13,8 @@ public class HealthChangeLogger : MonoBehaviour
     {
         if (!showHealthDebugLogs)
         {
-            // Deactivates the whole GameObject, not just this logger, so the Health on it stops
-            // too.
-            gameObject.SetActive(false);
+            // Switches off only this logger; the Health and the rest of the GameObject go on.
+            enabled = false;
             return;
         }
         

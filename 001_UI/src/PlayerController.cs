@@ -192,6 +192,7 @@ public class PlayerController : MonoBehaviour
         _movementModifier = 1f;
     }
 
-    public void SetPlayerRooted() => _rooted = true;
+    // Also drops the stored move input, so a direction held steady through the root stops too.
+    public void SetPlayerRooted() { _rooted = true; _moveInput = Vector2.zero; }
     public void SetPlayerUnRooted() => _rooted = false;
 }

@@ -76,6 +76,13 @@ namespace ProtocolX14.Tests
             At(game, -24f, 10.5f).Do("tap e", "tap e");
             Assert.Equal(0.05f, PlayerScanner.scanStrengthBonus, 3);
             Assert.StartsWith("TerminalUsed", GameObject.Find("DebugUpgradeTerminal").GetComponent<Renderer>().sharedMaterial.name);
+
+            // A scanner range terminal grants its range too.
+            var range = new GameObject("RangeTerminal").AddComponent<FlatUpgradeTerminal>();
+            typeof(FlatUpgradeTerminal).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(range, FlatUpgradeType.ScannerRange);
+            typeof(FlatUpgradeTerminal).GetField("flatAmount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(range, 0.5f);
+            range.Interact();
+            Assert.Equal(1.5f, PlayerScanner.scanRangePercentageBonus, 3);
         }
 
         [Fact]

@@ -83,6 +83,13 @@ namespace ProtocolX14.Tests
             controller.SetPlayerUnRooted();
             game.Do("press d", "wait 0.5", "release d");
             Assert.NotEqual(before, P.position);
+
+            // Rooted while a direction is held steady: the player stops too.
+            game.Do("press d", "wait 0.2");
+            controller.SetPlayerRooted();
+            before = P.position;
+            game.Do("wait 0.5", "release d");
+            Assert.Equal(before, P.position);
         }
 
         [Fact]
@@ -292,6 +299,16 @@ namespace ProtocolX14.Tests
             Assert.Equal(2, Logged().Length);
             game.Do("wait 0.2");
             Assert.Equal(new[] { "[\"Training Dummy\" armor]: 20/50", "[\"Training Dummy\" health]: 1000/1000" }, Logged().Skip(2));
+
+            // With its flag off the logger stays quiet, and the object it sits on goes on.
+            var quiet = new GameObject("Quiet Dummy");
+            var health = quiet.AddComponent<Health>();
+            typeof(HealthChangeLogger).GetField("showHealthDebugLogs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(quiet.AddComponent<HealthChangeLogger>(), false);
+            game.Host.Frames(1);
+            health.TakeDamage(10f);
+            Assert.True(quiet.activeSelf);
+            Assert.DoesNotContain("Quiet Dummy", game.Log.ToString());
         }
 
         // ---- the rules the jobs rest on ----

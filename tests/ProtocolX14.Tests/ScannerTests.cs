@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using VFX;
 using Xunit;
+using PowerUpEntry = Player.PowerUps.PowerUp;
 
 namespace ProtocolX14.Tests
 {
@@ -87,6 +89,11 @@ namespace ProtocolX14.Tests
 
             game.Do("rmb up");
             Assert.DoesNotContain("SCANNING", game.Show());
+            // Progress held when the scan stops runs down.
+            var tracker = GameScene.Player.GetComponentInChildren<ScanProgressTracker>();
+            Assert.True(tracker.GetProgress(foe) > 0f);
+            game.Do("wait 1.5");
+            Assert.Equal(0f, tracker.GetProgress(foe));
             game.Do("rmb down", "lmb down");
             Assert.DoesNotContain("SCANNING", game.Show());
             Assert.False(sweep.enabled);
@@ -122,6 +129,16 @@ namespace ProtocolX14.Tests
 
             Gain(game, "Drone");
             Assert.Contains("[Error] Power up from enemy \"Drone\" not found", game.Log.ToString());
+            Assert.DoesNotContain("POWER-UP", game.Show());
+            Assert.IsType<DefaultWeapon>(equipment.CurrentWeapon);
+
+            // A power-up that comes without an ability is taken and runs out like the others.
+            var powerUps = (List<PowerUpEntry>)typeof(PlayerPowerUpsController).GetField("powerUps", Private).GetValue(GameScene.Player.GetComponent<PlayerPowerUpsController>());
+            powerUps.Add(new PowerUpEntry { sourceEnemyName = "Drone", displayName = "Drone Gun", weapon = powerUps[0].weapon, durationInSeconds = 5f });
+            Gain(game, "Drone");
+            Assert.Contains("\"POWER-UP: DRONE GUN\"", game.Show());
+            Assert.IsType<DoubleWeapon>(equipment.CurrentWeapon);
+            game.Do("wait 5");
             Assert.DoesNotContain("POWER-UP", game.Show());
             Assert.IsType<DefaultWeapon>(equipment.CurrentWeapon);
         }

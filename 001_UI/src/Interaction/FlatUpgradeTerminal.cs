@@ -27,7 +27,7 @@ namespace Interaction
 					PlayerManager.AddMaxArmor(flatAmount);
 					break;
 				case FlatUpgradeType.ScannerRange:
-					// ScannerRange grants nothing here but still marks the terminal as used.
+					PlayerManager.AddScannerDistanceBonus(flatAmount);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException();

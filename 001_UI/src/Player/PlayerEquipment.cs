@@ -107,7 +107,8 @@ namespace Player
         private void OnPowerUpChanged(PowerUpChangeType type, PowerUp powerUp)
         {
             // The special weapon is taken from every change event, so it becomes null when the
-            // event carries no power-up.
+            // event carries no power-up; the outgoing one is kept so its attack can be cancelled.
+            PlayerWeapon outgoingSpecialWeapon = _specialWeapon;
             _useSpecialWeapon = type == PowerUpChangeType.Activated;
             _specialWeapon    = powerUp?.weapon;
 
@@ -126,7 +127,7 @@ namespace Player
                 type == PowerUpChangeType.Deactivated)
             {
                 _equipmentMode = EquipmentMode.DefaultWeapon;
-                _specialWeapon?.CancelAttack();
+                outgoingSpecialWeapon?.CancelAttack();
                 OnEquipmentModeChanged?.Invoke(_equipmentMode);
             }
         }

@@ -66,9 +66,12 @@ namespace Player
             }
             
             // Unsubscribe before deactivating so the input can't reach an ability whose object is
-            // inactive.
-            InputManager.Instance.OnUseAbilityActionPerformed -= ActivePowerUp.abilityController.UseAbility;
-            ActivePowerUp?.abilityController.Deactivate();
+            // inactive. A power-up may come without an ability.
+            if (ActivePowerUp.abilityController != null)
+            {
+                InputManager.Instance.OnUseAbilityActionPerformed -= ActivePowerUp.abilityController.UseAbility;
+                ActivePowerUp.abilityController.Deactivate();
+            }
             
             ActivePowerUp = null;
         }
@@ -95,6 +98,7 @@ namespace Player
             
             // The bonus is a fraction of the base duration: 10 s with a bonus of 0.5 gives 15 s.
             _powerUpExpireTime = Time.time + powerUp.durationInSeconds + powerUp.durationInSeconds * powerUpDurationPercentageBonus;
+            if (powerUp.abilityController == null) return;
             powerUp.abilityController.Activate();
             
             InputManager.Instance.OnUseAbilityActionPerformed += ActivePowerUp.abilityController.UseAbility;
@@ -104,7 +108,7 @@ namespace Player
         {
             // The input manager may already be destroyed during scene teardown, so it is checked
             // before unsubscribing.
-            if (ActivePowerUp is not null && InputManager.Instance)
+            if (ActivePowerUp is not null && ActivePowerUp.abilityController != null && InputManager.Instance)
             {
                 InputManager.Instance.OnUseAbilityActionPerformed -= ActivePowerUp.abilityController.UseAbility;
             }

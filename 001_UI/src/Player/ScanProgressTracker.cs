@@ -109,6 +109,9 @@ namespace Player
                 }
             }
 
+            // The frame's hits are used up, so a target stops being held once scanning stops.
+            _currentlyHitSet.Clear();
+
             float max = 0f;
 
             foreach (KeyValuePair<IScannable, float> kv in _progressDictionary)
