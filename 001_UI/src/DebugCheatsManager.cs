@@ -15,9 +15,14 @@ public class DebugCheatsManager : Singleton<DebugCheatsManager>
     [SerializeField] private Transform targetPointTransform;
     void Start()
     {
-        // Subscribed on Start and never removed, so the handler stays attached to the shared
-        // action.
+        // Subscribed on Start and removed on destroy, since the action outlives this manager.
         _bossTeleportAction.action.performed += ActionOnPerformed;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        _bossTeleportAction.action.performed -= ActionOnPerformed;
     }
 
     private void ActionOnPerformed(InputAction.CallbackContext obj)

@@ -38,6 +38,9 @@ public class GlobalAudioManager : MonoBehaviour
     // Fade currently running, if any, so a new change can interrupt it cleanly.
     private Coroutine _transition;
 
+    // Clip the running fade is heading to (null when it fades to silence).
+    private AudioClip _fadeTarget;
+
     private void Awake()
     {
         // The saved slider value overrides the inspector value on every load.
@@ -128,9 +131,9 @@ public class GlobalAudioManager : MonoBehaviour
         // A chosen use case with no clip is treated like silence and fades everything out.
         AudioClip nextClip = useCase != null ? useCase.Clip : null;
 
-        // Same use case with its clip already audible: leave it alone rather than restarting the
-        // track from the beginning.
-        if (useCase == _activeUseCase && CurrentClip == nextClip)
+        // Same use case with its clip already audible, or already fading in: leave it alone rather
+        // than restarting the track from the beginning.
+        if (useCase == _activeUseCase && (_transition != null ? _fadeTarget : CurrentClip) == nextClip)
         {
             return;
         }
@@ -155,6 +158,7 @@ public class GlobalAudioManager : MonoBehaviour
 
     private void StartTransition(AudioClip nextClip)
     {
+        _fadeTarget = nextClip;
         // A new change mid-fade interrupts it: the new fade starts from the volumes the layers
         // currently sit at.
         if (_transition != null)

@@ -112,9 +112,8 @@ namespace Interaction
 
 			foreach (Interactable item in toRemove)
 			{
-				// Destroyed items compare equal to null under Unity's rules, so they are never
-				// removed from the set here.
-				if (item != null && !item.CanInteract)
+				// Destroyed items compare equal to null under Unity's rules, and are removed too.
+				if (item == null || !item.CanInteract)
 				{
 					inventory.Remove(item);
 				}

@@ -93,6 +93,8 @@ namespace UI
                     return;
                 }
                 FindAndShowBoss();
+                // No boss shown for this health (none found, another found, or no UI yet).
+                if (_bossHealth != health) return;
             }
             else if (_bossHealth != health)
             {
@@ -105,7 +107,6 @@ namespace UI
             // Only the displayed value jumps; Update drains the delayed bar toward it.
             _displayHp = newHp;
 
-            // FindAndShowBoss may find no boss or fail to build the UI, leaving _hpText null here.
             _hpText.text = $"{Mathf.CeilToInt(args.CurrentHealth)} / {Mathf.CeilToInt(args.MaxHealth)}";
         }
 
@@ -126,6 +127,8 @@ namespace UI
             if (_root == null)
             {
                 BuildUI();
+                // No bars layer yet: nothing is shown, and a later health change tries again.
+                if (_root == null) { _bossHealth = null; return; }
             }
 
             _nameLabel.text = bossName.ToUpperInvariant();

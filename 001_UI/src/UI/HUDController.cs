@@ -552,7 +552,8 @@ namespace UI
     {
       // Real-time wait, so the marker still clears while time is scaled to zero.
       yield return new WaitForSecondsRealtime(0.12f);
-      SetGameplayCursor();
+      // A menu opened meanwhile keeps its cursor.
+      RestoreCursorForGameplay();
     }
 
     // --- Application lifecycle ---

@@ -67,10 +67,11 @@ namespace VFX
             colorOverLife.color = grad;
 
             var psRenderer = burstObj.GetComponent<ParticleSystemRenderer>();
-            // A new material per burst; it is not destroyed with the object.
+            // A new material per burst, destroyed after its longest-lived particle (0.7 s).
             psRenderer.material = new Material(
                 Shader.Find("Universal Render Pipeline/Particles/Unlit"));
             psRenderer.material.SetColor("_BaseColor", tint);
+            Object.Destroy(psRenderer.material, 1f);
 
             // ── Light flash ───────────────────────────────
             var lightObj = new GameObject("DeathFlash");

@@ -13,6 +13,7 @@ namespace UI.Components
         private const long FADE_DURATION_MS = 1200;
         
         private readonly VisualElement[] _indicators;
+        private readonly IVisualElementScheduledItem[] _hideTimers = new IVisualElementScheduledItem[MAX_INDICATORS];
         private int _nextIndex;
 
         public DamageDirectionIndicator()
@@ -59,7 +60,8 @@ namespace UI.Components
             var dotRight = Vector3.Dot(camRight, toSource);       // right ~1 or ~-1 (left)
 
             // Round-robin slot; for example, the sixth hit (index 5) uses slot 1.
-            var indicator = _indicators[_nextIndex % MAX_INDICATORS];
+            int slot = _nextIndex % MAX_INDICATORS;
+            var indicator = _indicators[slot];
             _nextIndex++;
 
             // Сначала снимаем все направления.
@@ -85,15 +87,16 @@ namespace UI.Components
             }
 
             // The visible class is removed and re-added on the next tick to restart the fade when
-            // a slot is reused.
+            // a slot is reused; the slot's earlier hide is cancelled so it cannot cut the new fade short.
             indicator.RemoveFromClassList("damage-direction__indicator--visible");
+            _hideTimers[slot]?.Pause();
             indicator.schedule.Execute(() =>
             {
                 indicator.AddToClassList("damage-direction__indicator--visible");
-                indicator.schedule.Execute(() =>
+                (_hideTimers[slot] = indicator.schedule.Execute(() =>
                 {
                     indicator.RemoveFromClassList("damage-direction__indicator--visible");
-                }).ExecuteLater(FADE_DURATION_MS);
+                })).ExecuteLater(FADE_DURATION_MS);
             });
         }
     }

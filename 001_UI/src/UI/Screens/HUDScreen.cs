@@ -99,7 +99,8 @@ namespace UI.Screens
             col.Add(this.Q(className: "status-section"));
             col.Add(this.Q(className: "powerup-section"));
             col.Add(this.Q(className: "equipment-section"));
-            Add(col);
+            // Inserted beneath the overlays, so they still draw above the panels.
+            Insert(IndexOf(DamageDirectionIndicator), col);
         }
 
         private void ApplyResponsiveInsets()
