@@ -224,7 +224,7 @@ namespace UnityEngine
         public string text { get; }
     }
 
-    /// <summary>Reads the files under Resources/ beside the build (001_UI/Resources copied there), by path without extension.</summary>
+    /// <summary>Reads the files under Resources/ beside the build (the project's Resources/ copied there), by path without extension.</summary>
     public static class Resources
     {
         /// <summary>Where the files are read from; the host may point it elsewhere.</summary>
