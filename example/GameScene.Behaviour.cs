@@ -140,7 +140,7 @@ namespace ProtocolX14.Example
             Add<SphereCollider>(sphere, ("radius", 0.1f), ("isTrigger", true));
             Add<HarmZone>(sphere, ("damage", 10f), ("damageInterval", 0.5f), ("affectedLayers", (LayerMask)(1 << PlayerLayer)));
             GameObject Vfx(string name) { var go = Obj(name, Vector3.zero, danger.transform); Add<ParticleSystem>(go); return go; }
-            Add<BossHarmZoneController>(danger, ("_sphere", sphere), ("_vfxRing", Vfx("Ring")), ("_vfySpinning", Vfx("Spinning")), ("_vfxGround", Vfx("Ground")));
+            Add<BossHarmZoneController>(danger, ("_sphere", sphere), ("_vfxRing", Vfx("Ring")), ("_vfxSpinning", Vfx("Spinning")), ("_vfxGround", Vfx("Ground")));
 
             var harm = Prefab("HarmZone");
             Add<SphereCollider>(harm, ("radius", 0.1f), ("isTrigger", true));

@@ -1,10 +1,11 @@
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class BossHarmZoneController : MonoBehaviour
 {
     [SerializeField] private GameObject _sphere;
     [SerializeField] private GameObject _vfxRing;
-    [SerializeField] private GameObject _vfySpinning;
+    [FormerlySerializedAs("_vfySpinning")] [SerializeField] private GameObject _vfxSpinning;
     [SerializeField] private GameObject _vfxGround;
     
     private SphereCollider _collider;
@@ -21,7 +22,7 @@ public class BossHarmZoneController : MonoBehaviour
         // The collider is looked up again each call, so activating works even before Start has
         // run.
         _collider = _sphere.GetComponent<SphereCollider>();
-        _vfySpinning.SetActive(true);
+        _vfxSpinning.SetActive(true);
         _collider.enabled = true;
     }
     
@@ -29,7 +30,7 @@ public class BossHarmZoneController : MonoBehaviour
     {
         _collider = _sphere.GetComponent<SphereCollider>();
         _collider.enabled = false;
-        _vfySpinning.SetActive(false);
+        _vfxSpinning.SetActive(false);
     }
 
     private void Update()

@@ -21,7 +21,7 @@ public partial class DashingStateAction : Action
     /// <summary>
     /// Raised for the dash and restored from _oldAcceleration on exit.
     /// </summary>
-    private const float MaxAccelearation = 100.0f;
+    private const float MaxAcceleration = 100.0f;
     private const float DashDirectionDegree = 45.0f;
     private const float DashDistance = 10.0f;
     
@@ -37,7 +37,7 @@ public partial class DashingStateAction : Action
         _navAgent.updateRotation = false;
         
         _oldAcceleration = _navAgent.acceleration;
-        _navAgent.acceleration = MaxAccelearation;
+        _navAgent.acceleration = MaxAcceleration;
         // Speed is saved and restored when the node ends.
         _oldSpeed = _navAgent.speed;
         _navAgent.speed = Speed.Value;

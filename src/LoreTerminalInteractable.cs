@@ -99,7 +99,7 @@ public class LoreTerminalInteractable : Interactable
         {
             TerminalEvent loreEvent = events[i];
 
-            string data =
+            string date =
                 string.IsNullOrWhiteSpace(loreEvent.date)
                     ? "UNKNOWN DATE"
                     : loreEvent.date;
@@ -109,7 +109,7 @@ public class LoreTerminalInteractable : Interactable
                     ? "No event text recorded."
                     : loreEvent.eventText;
 
-            _terminal.PrintSystem($"[{data}]");
+            _terminal.PrintSystem($"[{date}]");
 
             _terminal.Print(eventText);
 

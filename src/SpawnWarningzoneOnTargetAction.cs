@@ -15,8 +15,8 @@ public partial class SpawnWarningzoneOnTargetAction : Action
     [SerializeReference] public BlackboardVariable<GameObject> Player;
 
     private float _timer = 0;
-    private readonly float _harmZoneDuration = 5;
-    private GameObject _harmZone;
+    private readonly float _warningZoneDuration = 5;
+    private GameObject _warningZone;
     
     protected override Status OnStart()
     {
@@ -27,7 +27,7 @@ public partial class SpawnWarningzoneOnTargetAction : Action
         
         var scale = new Vector3(20, 20, 20);
         // Kept apart from the blackboard reference, so every run clones the original asset.
-        _harmZone = GenericRuntimeFactory.Create(DangerZone.Value, Player.Value.transform.position, Quaternion.identity, scale);
+        _warningZone = GenericRuntimeFactory.Create(DangerZone.Value, Player.Value.transform.position, Quaternion.identity, scale);
         
         return Status.Running;
     }
@@ -35,7 +35,7 @@ public partial class SpawnWarningzoneOnTargetAction : Action
     protected override Status OnUpdate()
     {
         // The wait is a fixed 5 seconds; the spawned zone is destroyed when the node ends.
-        if (_timer >= _harmZoneDuration)
+        if (_timer >= _warningZoneDuration)
         {
             return Status.Success;
         }
@@ -47,6 +47,6 @@ public partial class SpawnWarningzoneOnTargetAction : Action
     protected override void OnEnd()
     {
         _timer = 0;
-        Object.Destroy(_harmZone);
+        Object.Destroy(_warningZone);
     }
 }

@@ -327,8 +327,8 @@ namespace Doors
             InteractionSubscriptionManager.UnSubscribe(this);
 
             string names = string.Join(", ", consumedKeys);
-            string keyVerb = consumedKeys.Count > 1 ? "s" : "";
-            HUDController.ShowToast($"Door opened! Consumed {names} key{keyVerb}", ToastType.Success);
+            string pluralSuffix = consumedKeys.Count > 1 ? "s" : "";
+            HUDController.ShowToast($"Door opened! Consumed {names} key{pluralSuffix}", ToastType.Success);
         }
         
         #endregion

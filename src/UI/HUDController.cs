@@ -489,7 +489,7 @@ namespace UI
 
         // Tracks whether any renderer survived the height filter; a default Bounds sits at the
         // origin and would stretch the room toward it if used as a start.
-        bool first = false;
+        bool hasBounds = false;
         Bounds bounds = new Bounds();
         foreach (var r in renderers)
         {
@@ -497,11 +497,11 @@ namespace UI
           // whose range spans the whole area) — they'd stretch the floorplan.
           if (Mathf.Abs(r.bounds.center.y - child.position.y) > 15f)
             continue;
-          if (!first) { bounds = r.bounds; first = true; }
+          if (!hasBounds) { bounds = r.bounds; hasBounds = true; }
           else bounds.Encapsulate(r.bounds);
         }
         // Every renderer was filtered out, so there is no floorplan to draw for this room.
-        if (!first)
+        if (!hasBounds)
           continue;
         // The map is top-down, so world X and Z become the rect's X and Y and height is dropped.
         var rect = new Rect(bounds.min.x, bounds.min.z, bounds.size.x, bounds.size.z);
