@@ -93,8 +93,7 @@ public partial class AttackMeleeAction : Action
     private bool ValidateDestination(NavMeshAgent navMeshAgent)
     {
         // A pending path still reads a remainingDistance of 0, so it does not count as arrival.
-        bool isReachedDestinationOrInvalid = !navMeshAgent.pathPending && navMeshAgent.remainingDistance <= navMeshAgent.stoppingDistance;
-        return isReachedDestinationOrInvalid;
+        return !navMeshAgent.pathPending && navMeshAgent.remainingDistance <= navMeshAgent.stoppingDistance;
     }
     
     private Vector3 GetDashTarget(Vector3 currentPosition, float distance)

@@ -67,8 +67,7 @@ public class BulletPatternSpawner : MonoBehaviour
             GameObject spawnPoint = new GameObject("SpawnPoint_" + i);
             spawnPoint.transform.SetParent(rotater);
 
-            Vector3 rotatedPos = Quaternion.Euler(0, -angleDegrees, 0) * offset;
-            spawnPoint.transform.localPosition = rotatedPos;
+            spawnPoint.transform.localPosition = Quaternion.Euler(0, -angleDegrees, 0) * offset;
             // The extra 90 degrees turns each point's forward to face outward from the centre.
             spawnPoint.transform.localRotation = Quaternion.Euler(0, -angleDegrees + 90, 0);
         }

@@ -92,8 +92,6 @@ public partial class DashingStateAction : Action
         rotatedForward.Normalize();
 
         // Calculate the target position by adding the rotated direction scaled by the specified distance
-        Vector3 targetPosition = currentPosition + rotatedForward * distance;
-
-        return targetPosition;
+        return currentPosition + rotatedForward * distance;
     }
 }

@@ -24,7 +24,7 @@ public partial class PlayAudioSourceAction : Action
             return Status.Failure;
         }
         
-        ((AudioManager as BlackboardVariable).ObjectValue as AudioPitchManager).PlaySound();
+        AudioManager.Value.PlaySound();
         // Playing starts in OnStart and the node reports Success on its next update, so the tree
         // does not wait for the clip to finish.
         return Status.Running;

@@ -183,8 +183,7 @@ public class PlayerController : MonoBehaviour
     {
         // The penalty replaces the previous one rather than stacking. A value of 0 stops movement
         // and 1 leaves it unchanged.
-        float clampedPenalty = Mathf.Clamp01(penalty);
-        _movementModifier = clampedPenalty;
+        _movementModifier = Mathf.Clamp01(penalty);
     }
 
     public void ResetMovementPenalty()

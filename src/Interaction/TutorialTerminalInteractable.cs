@@ -137,12 +137,9 @@ namespace Interaction
                     continue;
                 }
 
-                // Copied into a local so each lambda captures its own topic rather than the shared
-                // loop variable.
-                TutorialChoice selectedChoice = choice;
                 // Blank titles show as "UNTITLED" so every option still has a visible label.
-                string label = string.IsNullOrWhiteSpace(selectedChoice.title) ? "UNTITLED" : selectedChoice.title;
-                menuOptions.Add((label, () => ShowChoice(selectedChoice)));
+                string label = string.IsNullOrWhiteSpace(choice.title) ? "UNTITLED" : choice.title;
+                menuOptions.Add((label, () => ShowChoice(choice)));
             }
 
             _terminal.AddChoices(menuOptions.ToArray());

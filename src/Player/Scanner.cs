@@ -130,9 +130,7 @@ namespace Player
                     // within a few parent levels.
                     if (((1 << hit.collider.gameObject.layer) & targetLayers) != 0 && TryGetScannable(hit.collider.gameObject, out IScannable scannable)) 
                     { 
-                        float dist = hit.distance;
-                        
-                        if (_progressTracker.RegisterHit(scannable, dist, Range, scanStrengthBonus)) 
+                        if (_progressTracker.RegisterHit(scannable, hit.distance, Range, scanStrengthBonus)) 
                         {
                             ScanCompleted(scannable);
                             // After a completed scan the rest of this frame's points stay cleared

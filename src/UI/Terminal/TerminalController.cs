@@ -141,8 +141,7 @@ namespace UI.Terminal
             for (int i = 0; i < choices.Length; i++)
             {
                 var (label, onClick) = choices[i];
-                var num = i + 1;
-                container.Add(CreateChoiceRow(num, label, onClick));
+                container.Add(CreateChoiceRow(i + 1, label, onClick));
             }
             _output?.Add(container);
             ScrollToBottom();
