@@ -116,10 +116,9 @@ namespace Enemy
                 float x = Random.Range(bounds.min.x, bounds.max.x);
                 float z = Random.Range(bounds.min.z, bounds.max.z);
 
-                const int ALL_LAYERS = -1;
                 if (UnityEngine.AI.NavMesh.SamplePosition(
                         new Vector3(x, bounds.center.y, z),
-                        out var hit, 1f, ALL_LAYERS)
+                        out var hit, 1f, UnityEngine.AI.NavMesh.AllAreas)
                     && bounds.Contains(hit.position)
                     && IsFarEnoughFromOtherSpawns(hit.position))
                     return hit.position;

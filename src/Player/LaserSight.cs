@@ -6,10 +6,7 @@ namespace Player
     [RequireComponent(typeof(PlayerEquipment))]
     public class LaserSight : MonoBehaviour
     {
-        /// <summary>
-        /// Bit 2 is the built-in Ignore Raycast layer.
-        /// </summary>
-        [SerializeField] private LayerMask obstacleLayers = ~(1 << 2); // everything except Ignore Raycast
+        [SerializeField] private LayerMask obstacleLayers = Physics.DefaultRaycastLayers; // everything except Ignore Raycast
         [SerializeField] private float width = 0.03f;
         [SerializeField] private Color color = new Color(1f, 0.25f, 0.25f, 0.35f);
 
