@@ -42,6 +42,7 @@ namespace UnityEngine
             _fixedAccumulator = 0;
             QuitRequested = false;
             Time.ResetClock();
+            Random.Reset();
             PlayerPrefs.Reload();
             Screen.Reset();
             QualitySettings.Reset();

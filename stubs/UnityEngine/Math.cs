@@ -329,6 +329,7 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random _rng = new System.Random(14);
+        internal static void Reset() => _rng = new System.Random(14);
         public static float value => (float)_rng.NextDouble();
         public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : _rng.Next(min, max);
